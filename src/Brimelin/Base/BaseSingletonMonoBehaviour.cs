@@ -1,0 +1,66 @@
+/*
+ * Gives each component type T one static instance. The accessor finds an existing one in the
+ * loaded scenes or, for manager types, creates a tagged GameObject that carries it. Awake
+ * registers the instance, removes duplicate components and keeps manager-tagged objects alive
+ * across scene loads.
+ */
+using UnityEngine;
+
+namespace Brimelin.Base
+{
+    public class BaseSingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
+    {
+        private static T instance;
+
+        public static T I {
+            get {
+                if (instance == null) {
+                    instance = (T)FindObjectOfType(typeof(T));
+                    if (instance == null) {
+                        // Managerが属するクラスで、アタッチされていないならアタッチする
+                        var managerName = typeof(T).ToString().Split('.');
+                        if(managerName[1] == "Manager") {
+                            GameObject go = new GameObject();
+                            go.name = managerName[2] + "Manager";
+                            go.tag = "Manager";
+                            go.layer = 2;
+                            go.AddComponent<T>();
+                        }
+                        Debug.LogWarning(typeof(T) + " is nothing");
+                    }
+                }
+                return instance;
+            }
+        }
+
+        virtual protected void Awake() {
+            InitInstance();
+            var tag = gameObject.tag;
+            switch (tag)
+            {
+                case "Manager":
+                {
+                    DontDestroyOnLoad(gameObject);
+                    break;
+                }
+                case "SceneMaker":
+                case "Canvas":
+                case "SpriteCanvas":
+                case "Player":
+                default:
+                {
+                    break;
+                }
+            }
+        }
+
+        protected void InitInstance() {
+            if (this == I) {
+                return;
+            }
+            // Removes only this component, not its GameObject, when another instance already holds
+            // the slot.
+            Destroy(this);
+        }
+    }
+}
