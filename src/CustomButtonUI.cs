@@ -1,8 +1,8 @@
 /*
  * Hooks a single click handler onto the required Button and plays clips on the required Animation.
- * The only type, a return button, acts only in the ranking, reward present, title or sound
- * settings events. It then plays the close sound and the click clip and requests the home event
- * with single-scene loading. In any other event a click does nothing.
+ * The only type, a return button, acts in the team select, power up, mission, gacha, ranking,
+ * reward present, title or sound settings events. It then plays the close sound and the click clip
+ * and requests the home event with single-scene loading. In any other event a click does nothing.
  */
 using Brimelin.Manager.Game;
 using Brimelin.Manager.SceneLoad;
@@ -41,6 +41,10 @@ public class CustomButtonUI : MonoBehaviour
             case ButtonEnum.COMMON_RETURN: // 「ホームに戻る」処理
                 switch (GameManager.CurrentGameEvent)
                 {
+                    case GameManager.GameEventEnum.TEAM_SELECT:
+                    case GameManager.GameEventEnum.POWER_UP:
+                    case GameManager.GameEventEnum.MISSION:
+                    case GameManager.GameEventEnum.GACHA:
                     case GameManager.GameEventEnum.RANKING:
                     case GameManager.GameEventEnum.REWARD_PRESENT:
                     case GameManager.GameEventEnum.TITLE:

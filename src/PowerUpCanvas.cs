@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Brimelin.Const;
 using Brimelin.Base;
 using Brimelin.Controller.Maker;
 using Brimelin.Manager.Data;

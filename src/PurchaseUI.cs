@@ -10,7 +10,6 @@ using Brimelin.Class;
 using Brimelin.Manager.Data;
 using Brimelin.Manager.Game;
 using Brimelin.Manager.IAP;
-using Brimelin.Manager.Ingame;
 using Brimelin.Manager.Sound;
 using Brimelin.Manager.UI;
 using Brimelin.Manager.ThirdParty;

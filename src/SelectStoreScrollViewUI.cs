@@ -1,9 +1,7 @@
 using Brimelin;
 using Brimelin.Base;
 using Brimelin.Class;
-using Brimelin.Enum;
 using Brimelin.Manager.Data;
-using Brimelin.Manager.Ingame;
 using Brimelin.Manager.Sound;
 using Brimelin.Utility;
 using System.Collections;

@@ -216,7 +216,7 @@ public class SelectStoreUI : MonoBehaviour
             () =>
             {
                 BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_LEVEL_UP_BUTTON);
-                GameManager.OnSwitchEvent(GameManager.GameEventEnum.BAITO);
+                GameManager.OnSwitchEvent(GameManager.GameEventEnum.BAITO, Brimelin.Manager.SceneLoad.SceneLoadManager.SceneLoadEnum.LOADING_SINGLE);
             });
         }
         else

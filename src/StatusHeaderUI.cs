@@ -1,6 +1,5 @@
 using Brimelin.Base;
 using Brimelin.Controller.Maker;
-using Brimelin.Entity.Type;
 using Brimelin.Manager.Data;
 using Brimelin.Manager.Game;
 using Brimelin.Manager.Sound;
@@ -571,8 +570,8 @@ public class StatusHeaderUI : MonoBehaviour
                     () =>
                     {
                         // お茶を消費してスタミナを最大に
-                        DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, otyaCount - 25, autoSave: false);
-                        DataManager.OnSave(DataManager.SaveKeyEnum.STAMINA, staminaMax, autoSave: true);
+                        DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, otyaCount - 25, isSaveHard: false);
+                        DataManager.OnSave(DataManager.SaveKeyEnum.STAMINA, staminaMax, isSaveHard: true);
 
                         // お茶が減るエフェクト
                         UIManager.I.OnInitLerpParticleSystemObject(

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Brimelin.Base;
 
 using Brimelin.Class;
-using Brimelin.Const;
 using Brimelin.Manager.Sound;
 
 public class TeamSelectCanvas : MonoBehaviour

@@ -20,7 +20,14 @@ namespace Brimelin.Manager.Game {
             TEAM_SELECT,
             POWER_UP,
             MISSION,
-            GACHA
+            GACHA,
+            START,
+            STAGE,
+            UNIT,
+            ARENA,
+            RANKING,
+            REWARD_PRESENT,
+            SETTINGS_SOUND
         }
 
         // 現在のシーンが何なのかを示す列挙体
