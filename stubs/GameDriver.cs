@@ -98,8 +98,12 @@ namespace StandIn
             Transform found = null;
             foreach (string part in path.Split('/'))
             {
-                List<Transform> named = level.Where(t => t.go.name == part && !t.go.destroyed).ToList();
-                found = named.FirstOrDefault(t => t.go.activeInHierarchy) ?? named.FirstOrDefault();
+                // "name#k" is the k-th active object of that name among its siblings, as show prints it.
+                int mark = part.LastIndexOf('#');
+                string name = mark < 0 ? part : part.Substring(0, mark);
+                int ordinal = mark < 0 ? 1 : int.Parse(part.Substring(mark + 1));
+                List<Transform> named = level.Where(t => t.go.name == name && !t.go.destroyed).ToList();
+                found = named.Where(t => t.go.activeInHierarchy).Skip(ordinal - 1).FirstOrDefault() ?? (mark < 0 ? named.FirstOrDefault() : null);
                 if (found == null) return null;
                 level = found.children;
             }
@@ -115,7 +119,7 @@ namespace StandIn
                 foreach (SceneData scene in World.Scenes.Append(World.DontDestroy))
                 {
                     text.AppendLine("[" + scene.name + "]");
-                    foreach (Transform root in scene.roots) Print(text, root.go, 1);
+                    PrintAll(text, scene.roots, 1);
                 }
             }
             else
@@ -128,10 +132,10 @@ namespace StandIn
             return text.ToString();
         }
 
-        private static void Print(StringBuilder text, GameObject go, int depth)
+        private static void Print(StringBuilder text, GameObject go, int depth, int ordinal = 1)
         {
             if (!go.activeSelf) return;
-            text.Append(' ', depth * 2).Append(go.name);
+            text.Append(' ', depth * 2).Append(go.name).Append(ordinal > 1 ? "#" + ordinal : "");
             foreach (Component c in go.components)
             {
                 switch (c)
@@ -157,7 +161,17 @@ namespace StandIn
                 }
             }
             text.AppendLine();
-            foreach (Transform child in go.rect.children) Print(text, child.go, depth + 1);
+            PrintAll(text, go.rect.children, depth + 1);
+        }
+
+        private static void PrintAll(StringBuilder text, List<Transform> siblings, int depth)
+        {
+            var seen = new Dictionary<string, int>();
+            foreach (Transform t in siblings.Where(t => t.go.activeSelf).ToList())
+            {
+                seen[t.go.name] = seen.TryGetValue(t.go.name, out int count) ? count + 1 : 1;
+                Print(text, t.go, depth, seen[t.go.name]);
+            }
         }
 
         /// <summary>Presses the Button at the path, if it is active and interactable.</summary>
