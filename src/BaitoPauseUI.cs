@@ -61,7 +61,7 @@ public class BaitoPauseUI : MonoBehaviour
         // SEを鳴らす
         SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON);
         uiAnim.Play("ClickPauseRestartButton");
-        // BaitoReadyUI reads RETURN_GAMING as the previous status and shows its resume word.
+        // BaitoReadyUI reads RETURN_GAMING as the current status and shows its resume word.
         BaitoSceneMaker.I.OnSwitchBaitoStatus(BaitoSceneMaker.GameStatusEnum.RETURN_GAMING);
     }
 }

@@ -37,9 +37,9 @@ public class BaitoReadyUI : MonoBehaviour
     private void AnimCountText1() { CountText.text = "1"; }
     private void AnimCountTextStart()
     {
-        // The word depends on the previous status: resume and revival each get their own word, and
-        // any other status gets the default start word.
-        var gameStateType = BaitoSceneMaker.I.PrevGameStatus;
+        // The word depends on the status the countdown runs in: resume and revival each get their
+        // own word, and any other status gets the default start word.
+        var gameStateType = BaitoSceneMaker.I.CurrentGameStatus;
         {
             switch (gameStateType)
             {
