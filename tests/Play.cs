@@ -38,8 +38,27 @@ namespace Tests
         /// <summary>A fresh save folder with the given prefs, and the game's statics as a new process has them.</summary>
         internal static void Fresh(Action seed = null)
         {
+            string previous = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+            if (previous != null && previous.Contains("game-tests") && Directory.Exists(previous)) Directory.Delete(previous, true);
             string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);
+            ResetStatics();
+            if (seed != null)
+            {
+                seed();
+                DataManager.OnHardSave();
+            }
+        }
+
+        /// <summary>The game started again on the same save, as after quitting.</summary>
+        internal static GameDriver Restart()
+        {
+            ResetStatics();
+            return new GameDriver(Game);
+        }
+
+        private static void ResetStatics()
+        {
             foreach (KeyValuePair<FieldInfo, object> initial in Initial.Value)
             {
                 // A collection the game starts with is started again empty; anything else as it was.
@@ -47,11 +66,6 @@ namespace Tests
                 initial.Key.SetValue(null, collection ? Activator.CreateInstance(initial.Key.FieldType) : initial.Value);
             }
             typeof(PlayerPrefs).GetMethod("Reset", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-            if (seed != null)
-            {
-                seed();
-                DataManager.OnHardSave();
-            }
         }
 
         /// <summary>Every tutorial already seen.</summary>
@@ -115,6 +129,13 @@ namespace Tests
                 .First(d => !d.IsFalling && !d.IsDeleted && d.CharaKey != Config.SPECIAL_CROSS_CHARA_KEY && d.IsTapEnabled == chained);
         }
 
+        /// <summary>Taps the next resting drop that chains, waiting a few frames for one if the board is falling.</summary>
+        internal static void TapChain(this GameDriver game)
+        {
+            for (int i = 0; i < 30 && !Drops.DropVLine.SelectMany(line => line).Any(d => !d.IsFalling && d.IsTapEnabled); i++) game.Frame();
+            game.TapDrop(FindDrop(true));
+        }
+
         internal static void TapDrop(this GameDriver game, BaitoDropUI drop)
         {
             Assert.True(game.Tap(Board + drop.name));
@@ -125,7 +146,7 @@ namespace Tests
         {
             for (int i = 0; i < 60 && BaitoSceneMaker.I.baitoCanvas.baitoTargetPriceUI.decreatedTragetPrice > 0; i++)
             {
-                game.TapDrop(FindDrop(true));
+                game.TapChain();
                 game.Wait(0.2f);
             }
             for (int i = 0; i < 20 && Status != BaitoSceneMaker.GameStatusEnum.RESULT_SUCCESS; i++) game.Wait(0.5f);
