@@ -344,6 +344,38 @@ namespace Tests
         }
 
         [Fact]
+        public void Job08_TheFirstClearLeadsThroughTheLevelUpTutorials()
+        {
+            var game = ToHome(() =>
+            {
+                DataManager.OnSave(DataManager.SaveKeyEnum.TUTORIAL_MAP_SELECT_ENDED, true);
+                DataManager.OnSave(DataManager.SaveKeyEnum.TUTORIAL_BAITO_EXPLAINED, true);
+            });
+            game.Click(Home + "selectCityScrollViewUI/content/0");
+            game.Wait(1f);
+            game.Call("SelectStoreUI", "OnClickBaitoStart");
+            game.Wait(6f);
+            Assert.True(game.PayOff());
+            game.Call("BaitoResultSuccessUI", "OnClickOKButton");
+            game.Wait(6f);
+
+            Assert.Equal("", game.Text(PathOf(Dialog()) + "/noButton/0"));
+            game.Answer();
+            Assert.NotNull(UIManager.I.tutorialUI);
+            game.Call("TutorialUI", "OnClickScreen");
+            game.Call("FooterUI", "OnClickLevelUp");
+            game.Wait(6f);
+            Assert.True(DataManager.OnGet<bool>(DataManager.SaveKeyEnum.TUTORIAL_LEVEL_UP_TRANSITION));
+            Assert.Equal(GameManager.GameEventEnum.POWER_UP, GameManager.CurrentGameEvent);
+
+            game.Click("PowerUpSceneMaker/powerUpCanvas/holdingCharaBaseNode/5");
+            game.Wait(2f);
+            game.Call("TutorialUI", "OnClickScreen");
+            Assert.True(DataManager.OnGet<bool>(DataManager.SaveKeyEnum.TUTORIAL_LEVEL_UPED));
+            Assert.Equal(2, DataManager.OnGet<int>(DataManager.SaveInitialKeyEnum.CHARA_LEVEL, "1"));
+        }
+
+        [Fact]
         public void Job08_TheLastStoreOfTokyoOpensNoFurtherCity()
         {
             ToHome(() => DataManager.OnSave(DataManager.SaveKeyEnum.OPEND_CITY_INDEX, 47));

@@ -24,7 +24,7 @@ namespace UnityEngine
         public static Vector2 left => new Vector2(-1f, 0f);
         public static Vector2 right => new Vector2(1f, 0f);
 
-        public float magnitude => (float)Math.Sqrt(x * x + y * y);
+        private float magnitude => (float)Math.Sqrt(x * x + y * y);
 
         public Vector2 normalized
         {
@@ -53,8 +53,6 @@ namespace UnityEngine
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-
-        public override string ToString() => $"({x:F1}, {y:F1})";
     }
 
     public struct Vector2Int
@@ -101,8 +99,6 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-
-        public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }
 
     public struct Vector4
@@ -148,7 +144,7 @@ namespace UnityEngine
         }
 
         public static Color black => new Color(0f, 0f, 0f, 1f);
-        public static Color white => new Color(1f, 1f, 1f, 1f);
+        internal static Color white => new Color(1f, 1f, 1f, 1f);
         public static Color clear => new Color(0f, 0f, 0f, 0f);
 
         public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
@@ -184,12 +180,12 @@ namespace UnityEngine
         public const float Rad2Deg = 57.29578f;
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
+        internal static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int value) => Math.Abs(value);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
-        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+        private static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
     }
 }

@@ -76,11 +76,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public override string ToString()
-        {
-            return name;
-        }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -80,7 +80,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -138,11 +137,8 @@ namespace UnityEngine
 
     public enum AndroidActivityIndicatorStyle
     {
-        DontShow = -1,
         Large = 0,
-        InversedLarge = 1,
-        Small = 2,
-        InversedSmall = 3
+        Small = 2
     }
 
     public static class Handheld

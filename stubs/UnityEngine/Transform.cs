@@ -12,8 +12,7 @@ namespace UnityEngine
 {
     public enum Space
     {
-        World,
-        Self
+        Self = 1
     }
 
     public class Transform : Component

@@ -72,8 +72,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public Vector2 position { get; set; }
-
         public RaycastResult pointerCurrentRaycast { get; set; }
     }
 }
@@ -86,7 +84,7 @@ namespace UnityEngine.UI
         private Material m_Material;
         private bool m_RaycastTarget = true;
 
-        public virtual Color color
+        public Color color
         {
             get { return m_Color; }
             set { m_Color = value; }
