@@ -19,9 +19,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal Transform parentT;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
-        private Vector3 m_LocalPosition;
-        private Vector3 m_LocalScale = Vector3.one;
-        private Vector3 m_LocalEulerAngles;
 
         public Transform parent
         {
@@ -31,39 +28,27 @@ namespace UnityEngine
 
         public int childCount => children.Count;
 
-        public Vector3 localPosition
-        {
-            get { return m_LocalPosition; }
-            set { m_LocalPosition = value; }
-        }
+        public Vector3 localPosition { get; set; }
 
         public Vector3 position
         {
-            get { return parentT == null ? m_LocalPosition : parentT.position + m_LocalPosition; }
-            set { m_LocalPosition = parentT == null ? value : value - parentT.position; }
+            get { return parentT == null ? localPosition : parentT.position + localPosition; }
+            set { localPosition = parentT == null ? value : value - parentT.position; }
         }
 
-        public Vector3 localScale
-        {
-            get { return m_LocalScale; }
-            set { m_LocalScale = value; }
-        }
+        public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_LocalEulerAngles; }
-            set { m_LocalEulerAngles = value; }
-        }
+        public Vector3 localEulerAngles { get; set; }
 
         public Vector3 eulerAngles
         {
-            get { return parentT == null ? m_LocalEulerAngles : parentT.eulerAngles + m_LocalEulerAngles; }
-            set { m_LocalEulerAngles = parentT == null ? value : value - parentT.eulerAngles; }
+            get { return parentT == null ? localEulerAngles : parentT.eulerAngles + localEulerAngles; }
+            set { localEulerAngles = parentT == null ? value : value - parentT.eulerAngles; }
         }
 
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
-            m_LocalEulerAngles += eulers;
+            localEulerAngles += eulers;
         }
 
         public void SetParent(Transform parent, bool worldPositionStays)
@@ -102,53 +87,17 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        private Vector2 m_SizeDelta = new Vector2(Screen.width, Screen.height);
-        private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
-        private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
-        private Vector2 m_OffsetMin;
-        private Vector2 m_OffsetMax;
-
         public Vector2 anchoredPosition
         {
             get { return new Vector2(localPosition.x, localPosition.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        public Vector2 sizeDelta
-        {
-            get { return m_SizeDelta; }
-            set { m_SizeDelta = value; }
-        }
-
-        public Vector2 anchorMin
-        {
-            get { return m_AnchorMin; }
-            set { m_AnchorMin = value; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return m_AnchorMax; }
-            set { m_AnchorMax = value; }
-        }
-
-        public Vector2 pivot
-        {
-            get { return m_Pivot; }
-            set { m_Pivot = value; }
-        }
-
-        public Vector2 offsetMin
-        {
-            get { return m_OffsetMin; }
-            set { m_OffsetMin = value; }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return m_OffsetMax; }
-            set { m_OffsetMax = value; }
-        }
+        public Vector2 sizeDelta { get; set; } = new Vector2(Screen.width, Screen.height);
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 offsetMin { get; set; }
+        public Vector2 offsetMax { get; set; }
     }
 }

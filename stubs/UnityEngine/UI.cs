@@ -80,40 +80,16 @@ namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        private Color m_Color = Color.white;
-        private Material m_Material;
-        private bool m_RaycastTarget = true;
-
-        public Color color
-        {
-            get { return m_Color; }
-            set { m_Color = value; }
-        }
-
-        public Material material
-        {
-            get { return m_Material; }
-            set { m_Material = value; }
-        }
-
-        public bool raycastTarget
-        {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
-        }
+        public Color color { get; set; } = Color.white;
+        public Material material { get; set; }
+        public bool raycastTarget { get; set; } = true;
     }
 
     public sealed class Image : Graphic
     {
-        private Sprite m_Sprite;
         private float m_FillAmount = 1f;
-        private bool m_PreserveAspect;
 
-        public Sprite sprite
-        {
-            get { return m_Sprite; }
-            set { m_Sprite = value; }
-        }
+        public Sprite sprite { get; set; }
 
         public float fillAmount
         {
@@ -121,35 +97,18 @@ namespace UnityEngine.UI
             set { m_FillAmount = Mathf.Clamp01(value); }
         }
 
-        public bool preserveAspect
-        {
-            get { return m_PreserveAspect; }
-            set { m_PreserveAspect = value; }
-        }
+        public bool preserveAspect { get; set; }
     }
 
     public sealed class RawImage : Graphic
     {
-        private Texture m_Texture;
-        private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
-
-        public Texture texture
-        {
-            get { return m_Texture; }
-            set { m_Texture = value; }
-        }
-
-        public Rect uvRect
-        {
-            get { return m_UVRect; }
-            set { m_UVRect = value; }
-        }
+        public Texture texture { get; set; }
+        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
     }
 
     public sealed class Text : Graphic
     {
         private string m_Text = "";
-        private int m_FontSize = 14;
 
         public string text
         {
@@ -157,23 +116,14 @@ namespace UnityEngine.UI
             set { m_Text = value ?? ""; }
         }
 
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set { m_FontSize = value; }
-        }
+        public int fontSize { get; set; } = 14;
     }
 
     public class Selectable : MonoBehaviour
     {
-        private bool m_Interactable = true;
         private Image m_Image;
 
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
+        public bool interactable { get; set; } = true;
 
         /// <summary>The target graphic: the object's own Image, as a wired button has it.</summary>
         public Image image
@@ -189,17 +139,11 @@ namespace UnityEngine.UI
 
     public sealed class Button : Selectable, IPointerClickHandler
     {
-        private UnityEvent m_OnClick = new UnityEvent();
-
-        public UnityEvent onClick
-        {
-            get { return m_OnClick; }
-            set { m_OnClick = value; }
-        }
+        public UnityEvent onClick { get; set; } = new UnityEvent();
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndInteractable) m_OnClick.Invoke();
+            if (isActiveAndInteractable) onClick.Invoke();
         }
 
         internal bool isActiveAndInteractable => gameObject.activeInHierarchy && enabled && interactable;
@@ -208,13 +152,8 @@ namespace UnityEngine.UI
     public class ScrollRect : MonoBehaviour
     {
         public RectTransform content;
-        private Vector2 m_Velocity;
 
-        public Vector2 velocity
-        {
-            get { return m_Velocity; }
-            set { m_Velocity = value; }
-        }
+        public Vector2 velocity { get; set; }
 
         protected virtual void Awake()
         {
@@ -235,38 +174,14 @@ namespace UnityEngine.UI
 
     public abstract class LayoutGroup : MonoBehaviour
     {
-        private RectOffset m_Padding = new RectOffset();
-
-        public RectOffset padding
-        {
-            get { return m_Padding; }
-            set { m_Padding = value; }
-        }
+        public RectOffset padding { get; set; } = new RectOffset();
     }
 
     public sealed class GridLayoutGroup : LayoutGroup
     {
-        private Vector2 m_CellSize = new Vector2(100f, 100f);
-        private Vector2 m_Spacing;
-        private int m_ConstraintCount = 2;
-
-        public Vector2 cellSize
-        {
-            get { return m_CellSize; }
-            set { m_CellSize = value; }
-        }
-
-        public Vector2 spacing
-        {
-            get { return m_Spacing; }
-            set { m_Spacing = value; }
-        }
-
-        public int constraintCount
-        {
-            get { return m_ConstraintCount; }
-            set { m_ConstraintCount = value; }
-        }
+        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
+        public Vector2 spacing { get; set; }
+        public int constraintCount { get; set; } = 2;
     }
 
     public sealed class HorizontalLayoutGroup : LayoutGroup
