@@ -385,12 +385,11 @@ namespace Tests
             var game = ToHome(() =>
             {
                 TutorialsDone();
-                DataManager.OnSave(DataManager.SaveKeyEnum.STAMINA, 150);
+                DataManager.OnSave(DataManager.SaveKeyEnum.STAMINA, 140);
                 DataManager.OnSave(DataManager.SaveKeyEnum.APP_QUIT_TIME_TICKS, DateTime.Now.AddMinutes(-30).Ticks);
             });
-            Assert.Equal(160, Int(DataManager.SaveKeyEnum.STAMINA));
+            Assert.Equal(150, Int(DataManager.SaveKeyEnum.STAMINA));
 
-            DataManager.OnSave(DataManager.SaveKeyEnum.STAMINA, 150);
             game.Wait(181f);
             Assert.Equal(151, Int(DataManager.SaveKeyEnum.STAMINA));
             Assert.Equal("151/160", game.Text(Home + "statusHeaderUI/StanimaText"));
@@ -398,11 +397,14 @@ namespace Tests
             long before = DateTime.Now.Ticks;
             game.Pause(true);
             Assert.InRange(DataManager.OnGet<long>(DataManager.SaveKeyEnum.APP_QUIT_TIME_TICKS), before, DateTime.Now.Ticks);
+            DataManager.OnSave(DataManager.SaveKeyEnum.APP_QUIT_TIME_TICKS, DateTime.Now.AddMinutes(-9).Ticks);
             string printed = Printed(() =>
             {
                 game.Pause(false);
                 game.Wait(1f);
             });
+            Assert.Equal(154, Int(DataManager.SaveKeyEnum.STAMINA));
+            Assert.Equal("154/160", game.Text(Home + "statusHeaderUI/StanimaText"));
             Assert.Contains("[AdMob] interstitial shown", printed);
         }
 

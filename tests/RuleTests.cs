@@ -316,6 +316,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Job08_TheRewardVideoDoublesTheGold()
+        {
+            var game = ToBaito();
+            Assert.True(game.PayOff());
+            int total = DataManager.LatestBaitoData.TotalPrice;
+            game.Call("BaitoResultSuccessUI", "OnClickOKButton");
+            game.Wait(6f);
+
+            game.Answer(yes: false);
+
+            Assert.Equal("2倍のばいと報酬が付与されます", game.DialogTitle());
+            Assert.Equal(2L * total, Gold);
+        }
+
+        [Fact]
         public void Job08_TheLastStoreOpensTheNextCityWithItsTalkAndTheReviewRequest()
         {
             var game = ToBaito(() =>
