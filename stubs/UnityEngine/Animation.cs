@@ -51,7 +51,7 @@ namespace UnityEngine
             state.playing = true;
             state.time = 0f;
             state.nextStep = 0;
-            World.PlayingAnimations.Add(this);
+            if (!World.PlayingAnimations.Contains(this)) World.PlayingAnimations.Add(this);
             Advance(state, 0f);
             return true;
         }
