@@ -242,7 +242,7 @@ namespace StandIn
         public bool Call(string type, string method, string arg = null)
         {
             Component target = World.AllObjectsInWorld().Where(go => go.activeInHierarchy).SelectMany(go => go.components)
-                .Where(c => c.GetType().Name == type && !c.destroyed).OrderBy(World.CreationIndex).LastOrDefault();
+                .Where(c => c.GetType().Name == type && !c.destroyed).OrderBy(c => c.serial).LastOrDefault();
             MethodInfo info = target?.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
                 .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == (arg == null ? 0 : 1));
             if (info != null)

@@ -49,8 +49,6 @@ namespace UnityEngine
             stack.Push(routine);
         }
 
-        internal bool WaitsForEndOfFrame => wait is WaitForEndOfFrame;
-
         internal bool Ready(bool endOfFramePhase)
         {
             if (wait is WaitForEndOfFrame) return endOfFramePhase && World.FrameCount >= endOfFrameTarget;

@@ -59,9 +59,7 @@ namespace UnityEngine
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go == null) return;
-            Transform root = go.transform;
-            while (root.parentT != null) root = root.parentT;
-            World.MoveRootToScene(root.gameObject, World.DontDestroy);
+            World.MoveRootToScene(World.Root(go), World.DontDestroy);
         }
 
         public static Object FindObjectOfType(Type type)

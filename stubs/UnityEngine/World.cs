@@ -226,11 +226,17 @@ namespace UnityEngine
 
         #region Objects and activation
 
-        internal static bool InWorld(GameObject go)
+        internal static GameObject Root(GameObject go)
         {
             Transform t = go.rect;
             while (t.parentT != null) t = t.parentT;
-            return !go.destroyed && t.go.sceneData != null && t.go.sceneData.loaded;
+            return t.go;
+        }
+
+        internal static bool InWorld(GameObject go)
+        {
+            SceneData scene = SceneOf(go);
+            return !go.destroyed && scene != null && scene.loaded;
         }
 
         internal static IEnumerable<GameObject> Subtree(GameObject go)
@@ -347,7 +353,7 @@ namespace UnityEngine
                 }
                 var c = (Component)Activator.CreateInstance(type, true);
                 Register(go, c);
-                if (fill) Fill(c, 0);
+                if (fill) Fill(c);
                 return c;
             }
             finally
@@ -365,11 +371,6 @@ namespace UnityEngine
             Pending.Add(c);
         }
 
-        internal static int CreationIndex(Component c)
-        {
-            return c.serial;
-        }
-
         internal static List<Transform> SiblingList(Transform t)
         {
             return t.parentT != null ? t.parentT.children : t.go.sceneData.roots;
@@ -377,9 +378,7 @@ namespace UnityEngine
 
         internal static SceneData SceneOf(GameObject go)
         {
-            Transform t = go.rect;
-            while (t.parentT != null) t = t.parentT;
-            return t.go.sceneData;
+            return Root(go).sceneData;
         }
 
         internal static void Reparent(Transform t, Transform parent)
@@ -494,10 +493,16 @@ namespace UnityEngine
 
         #region Placeholders
 
+        /// <summary>The game's component type of that name, else the stand-in's.</summary>
         internal static Type FindComponentType(string name)
         {
-            return GameAssembly.GetTypes().Concat(typeof(World).Assembly.GetTypes())
+            return GameComponentType(name) ?? typeof(World).Assembly.GetTypes()
                 .FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
+        }
+
+        private static Type GameComponentType(string name)
+        {
+            return GameAssembly.GetTypes().FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
         }
 
         private static bool IsGameType(Type t)
@@ -532,7 +537,7 @@ namespace UnityEngine
         private static GameObject MakePrefab(string name)
         {
             var prefab = new GameObject(name, null) { placeholder = true };
-            Type type = GameAssembly.GetTypes().FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
+            Type type = GameComponentType(name);
             if (type != null) AddComponent(prefab, type, true);
             return prefab;
         }
@@ -555,9 +560,8 @@ namespace UnityEngine
         }
 
         /// <summary>Fills each serialized field that is still null, as the missing scene or prefab would have (DESIGN 4c).</summary>
-        private static void Fill(Component c, int depth)
+        private static void Fill(Component c)
         {
-            if (depth > 16) return;
             for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -568,7 +572,7 @@ namespace UnityEngine
                     if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType()))
                     {
                         Array array = Array.CreateInstance(ft.GetElementType(), 6);
-                        for (int i = 0; i < array.Length; i++) array.SetValue(NewFor(c, ft.GetElementType(), f.Name + "[" + i + "]", depth), i);
+                        for (int i = 0; i < array.Length; i++) array.SetValue(NewFor(c, ft.GetElementType(), f.Name + "[" + i + "]"), i);
                         value = array;
                     }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
@@ -581,7 +585,7 @@ namespace UnityEngine
                     }
                     else if (typeof(Object).IsAssignableFrom(ft))
                     {
-                        value = ValueFor(c, f, ft, depth);
+                        value = ValueFor(c, f, ft);
                     }
                     if (value != null) f.SetValue(c, value);
                     // A scroll view's content holds its first entry, which the lists copy.
@@ -590,7 +594,7 @@ namespace UnityEngine
             }
         }
 
-        private static object ValueFor(Component owner, FieldInfo f, Type ft, int depth)
+        private static object ValueFor(Component owner, FieldInfo f, Type ft)
         {
             if (OwnFields.Contains(f.DeclaringType.Name + "." + f.Name) || ft == typeof(Animation))
             {
@@ -605,28 +609,17 @@ namespace UnityEngine
                     if (found != null) return found;
                 }
             }
-            return NewFor(owner, ft, f.Name, depth);
+            return NewFor(owner, ft, f.Name);
         }
 
-        private static object NewFor(Component owner, Type ft, string name, int depth)
+        private static object NewFor(Component owner, Type ft, string name)
         {
             if (ft == typeof(GameObject)) return NewChild(owner.go, name);
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 GameObject child = NewChild(owner.go, name);
                 if (ft == typeof(Transform) || ft == typeof(RectTransform)) return child.transform;
-                BeginBatch();
-                try
-                {
-                    var c = (Component)Activator.CreateInstance(ft, true);
-                    Register(child, c);
-                    Fill(c, depth + 1);
-                    return c;
-                }
-                finally
-                {
-                    EndBatch();
-                }
+                return AddComponent(child, ft, true);
             }
             if (ft == typeof(Sprite) || typeof(Texture).IsAssignableFrom(ft) || ft == typeof(Material) || ft == typeof(AudioClip))
             {
