@@ -122,17 +122,17 @@ namespace Tests
 
         internal static BaitoDropMakerUI Drops => BaitoSceneMaker.I.baitoCanvas.dropMakerUI;
 
-        /// <summary>A resting drop that a tap would chain (same-character neighbour), or with none.</summary>
+        /// <summary>A resting drop that a tap would chain (same-character neighbour) or that has none; null if none rests.</summary>
         internal static BaitoDropUI FindDrop(bool chained)
         {
             return Drops.DropVLine.SelectMany(line => line)
-                .First(d => !d.IsFalling && !d.IsDeleted && d.CharaKey != Config.SPECIAL_CROSS_CHARA_KEY && d.IsTapEnabled == chained);
+                .FirstOrDefault(d => !d.IsFalling && !d.IsDeleted && d.CharaKey != Config.SPECIAL_CROSS_CHARA_KEY && d.IsTapEnabled == chained);
         }
 
         /// <summary>Taps the next resting drop that chains, waiting a few frames for one if the board is falling.</summary>
         internal static void TapChain(this GameDriver game)
         {
-            for (int i = 0; i < 30 && !Drops.DropVLine.SelectMany(line => line).Any(d => !d.IsFalling && d.IsTapEnabled); i++) game.Frame();
+            for (int i = 0; i < 30 && FindDrop(true) == null; i++) game.Frame();
             game.TapDrop(FindDrop(true));
         }
 
