@@ -269,8 +269,13 @@ namespace StandIn
         /// <summary>OnApplicationPause(true or false) to every component.</summary>
         public void Pause(bool isPause)
         {
-            foreach (Component c in World.AllObjectsInWorld().SelectMany(go => go.components).ToList()) World.SendMessage(c, "OnApplicationPause", isPause);
+            Broadcast("OnApplicationPause", isPause);
             Frame();
+        }
+
+        private static void Broadcast(string message, params object[] args)
+        {
+            foreach (Component c in World.AllObjectsInWorld().SelectMany(go => go.components).ToList()) World.SendMessage(c, message, args);
         }
 
         public void Network(bool on)
@@ -282,7 +287,7 @@ namespace StandIn
         /// <summary>OnApplicationQuit to every component; the prefs are written on quit.</summary>
         public void Quit()
         {
-            foreach (Component c in World.AllObjectsInWorld().SelectMany(go => go.components).ToList()) World.SendMessage(c, "OnApplicationQuit");
+            Broadcast("OnApplicationQuit");
             PlayerPrefs.Save();
         }
     }
