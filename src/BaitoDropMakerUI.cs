@@ -83,8 +83,8 @@ public class BaitoDropMakerUI : MonoBehaviour, IPointerDownHandler
     {
         var status = BaitoSceneMaker.I.CurrentGameStatus;
 
-        // コンボ判定の残り時間を減らす
-        if (comboRestTime > 0f)
+        // コンボ判定の残り時間を減らす(ゲーム中・フィーバー中のみ)
+        if (comboRestTime > 0f && (status == BaitoSceneMaker.GameStatusEnum.GAMING || status == BaitoSceneMaker.GameStatusEnum.GAMING_FEVER))
             comboRestTime -= Time.deltaTime;
 
         // フィーバー中でなければ特殊ドロップ(十字)への置換え数をリセットする

@@ -293,8 +293,11 @@ public class BaitoDropUI : MonoBehaviour
                 BaitoSceneMaker.I.baitoCanvas.dropMakerUI.LatestSpecialDropAllPower += DataManager.CharaDic[CharaKey.ToString()].CurrentPower;
         }
 
-        // パズル盤のリストからアイテム(ドロップ)を削除する
-        BaitoSceneMaker.I.baitoCanvas.dropMakerUI.DropVLine[VerticleLineNumber].Remove(this);
+        // パズル盤のリストからアイテム(ドロップ)を削除する(連鎖削除は配置番号がずれないよう、起点の削除でまとめて行う)
+        if (BaitoSceneMaker.I.baitoCanvas.dropMakerUI.IsSpecialDropEvent)
+            BaitoSceneMaker.I.baitoCanvas.dropMakerUI.DropVLine[VerticleLineNumber].Remove(this);
+        else if (VerticleLineNumber == tapVerticleLineNumber && HorizontalLineNumber == tapHorizontalLineNumber)
+            BaitoSceneMaker.I.baitoCanvas.dropMakerUI.DropVLine.ForEach(line => line.RemoveAll(drop => drop.IsDeleted));
 
         // 表示を無くしてリサイクル用のリストに追加する
         GetComponent<Image>().raycastTarget = false;

@@ -241,7 +241,7 @@ public class MissionCanvas : MonoBehaviour
         // UpdateDateTime
         Text resetTimeText = taskBaseNodeObj.transform.GetChild(4).GetComponent<Text>();
         var weeklyResetDateTime = System.DateTime.Now.AddDays(6 - (int)System.DateTime.Now.DayOfWeek);
-        System.TimeSpan diffTimeSpan = weeklyResetDateTime - System.DateTime.Now;
+        System.TimeSpan diffTimeSpan = weeklyResetDateTime.Date - System.DateTime.Now.Date;
         if (diffTimeSpan.Days == 0) {
             resetTimeText.text = "残り";
             resetTimeText.text += System.DateTime.Now.Hour >= 23 ? string.Concat(60 - System.DateTime.Now.Minute, "分") : string.Concat(23 - System.DateTime.Now.Hour, "時間", 60 - System.DateTime.Now.Minute, "分");

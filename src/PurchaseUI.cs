@@ -297,7 +297,7 @@ public class PurchaseUI : MonoBehaviour
             long unableMovieTime = enableMovieTime - DateTime.Now.Ticks;
             //説明
             // 分秒に
-            float minuteFloat = Mathf.Abs((float)unableMovieTime) / 10000000f;
+            float minuteFloat = Mathf.Ceil(Mathf.Abs((float)unableMovieTime) / 10000000f);
             descriptionText.text = "次回 " + (minuteFloat - minuteFloat % 60) / 60 + " 分 " + ((minuteFloat % 60).ToString("00")) + " 秒後";
             //クリックボタン解放
             clickButton.interactable = false;

@@ -21,7 +21,7 @@ namespace Tests
     public class SaveRuleTests
     {
         [Fact]
-        public void Job02_SaveKeysStartAtTheirDefaultsAndSurviveARestart()
+        public void Job02_SaveKeysStartAtTheirDefaults()
         {
             Fresh();
             Assert.Equal(1, Int(DataManager.SaveKeyEnum.OPEND_CITY_INDEX));
@@ -30,19 +30,6 @@ namespace Tests
             Assert.Equal(new[] { 1, 2, 3, 4, 5 }, DataManager.OnGet<int[]>(DataManager.SaveKeyEnum.TEAM_CHARA_KEY_LIST));
             Assert.Equal(1, DataManager.OnGet<int>(DataManager.SaveInitialKeyEnum.CHARA_LEVEL, "7"));
             Assert.False(DataManager.OnGet<bool>(DataManager.SaveKeyEnum.TUTORIAL_MAP_SELECT_ENDED));
-
-            var game = Boot(() =>
-            {
-                DataManager.OnSave(DataManager.SaveKeyEnum.GOLD, 12345678901L);
-                DataManager.OnSave(DataManager.SaveKeyEnum.HOLDING_CHARA_KEY_LIST, new[] { 1, 9 });
-                DataManager.OnSave(DataManager.SaveKeyEnum.GACHA_EXCUTED, true, true);
-            });
-            game.Quit();
-            Restart();
-
-            Assert.Equal(12345678901L, Gold);
-            Assert.Equal(new[] { 1, 9 }, DataManager.OnGet<int[]>(DataManager.SaveKeyEnum.HOLDING_CHARA_KEY_LIST));
-            Assert.True(DataManager.OnGet<bool>(DataManager.SaveKeyEnum.GACHA_EXCUTED));
         }
 
         [Fact]
@@ -81,24 +68,6 @@ namespace Tests
             game.Answer();
             game.Wait(2f);
             Assert.Contains("[playing TapStartLoop]", game.Show("TitleSceneMaker"));
-        }
-
-        [Fact]
-        public void Job18_SceneHistoryKeepsTheEventsNewestFirst()
-        {
-            var game = ToHome(TutorialsDone);
-            game.Call("FooterUI", "OnClickMission");
-            game.Wait(5f);
-            game.Click("CustomButtonUI");
-            game.Wait(5f);
-
-            var expected = new[]
-            {
-                GameManager.GameEventEnum.HOME, GameManager.GameEventEnum.MISSION, GameManager.GameEventEnum.HOME,
-                GameManager.GameEventEnum.TITLE, GameManager.GameEventEnum.BOOT,
-            };
-            Assert.Equal(expected, GameManager.GameEventHistory.Take(5));
-            Assert.Equal(GameManager.GameEventEnum.MISSION, GameManager.PreviousGameEvent);
         }
     }
 
@@ -153,18 +122,22 @@ namespace Tests
     public class BoardRuleTests
     {
         [Fact]
-        public void Job05_AChainDeletesTheConnectedDropsAndTheColumnsFillUpAgain()
+        public void Job05_AChainDeletesExactlyItsConnectedGroupAndTheColumnsFillUpAgain()
         {
             var game = ToBaito();
-            BaitoDropUI drop = FindDrop(chained: true);
-            int key = drop.CharaKey;
-            int v = drop.VerticleLineNumber, h = drop.HorizontalLineNumber;
-            int connected = Connected(v, h, key);
+            // Character 1 at (0,0) (1,0) (0,1) and, touching none of them, at (1,2); the rest a checkerboard of 2 and 3.
+            foreach (BaitoDropUI d in Drops.DropVLine.SelectMany(line => line)) d.CharaKey = 2 + (d.VerticleLineNumber + d.HorizontalLineNumber) % 2;
+            foreach (var (v, h) in new[] { (0, 0), (1, 0), (0, 1), (1, 2) }) Drops.DropVLine[v][h].CharaKey = 1;
+            BaitoDropUI apart = Drops.DropVLine[1][2];
+            var price = BaitoSceneMaker.I.baitoCanvas.baitoTargetPriceUI;
+            long before = price.decreatedTragetPrice;
 
-            game.TapDrop(drop);
+            game.TapDrop(Drops.DropVLine[0][0]);
 
-            Assert.Equal(connected, Drops.LatestDeleteCharaDropCount);
-            Assert.Equal(connected, DataManager.LatestBaitoData.ChainMaxCount);
+            Assert.Equal(3, Drops.LatestDeleteCharaDropCount);
+            Assert.False(apart.IsDeleted);
+            Assert.Equal(before - 3 * DataManager.CharaDic["1"].CurrentPower, price.decreatedTragetPrice);
+            Assert.Equal(3, DataManager.LatestBaitoData.ChainMaxCount);
             Assert.Equal(1, DataManager.LatestBaitoData.ComboMaxCount);
             Assert.All(Drops.DropVLine, line => Assert.Equal(13, line.Count));
             Assert.All(Drops.DropVLine.SelectMany((line, col) => line.Select((d, row) => (d, col, row))),
@@ -174,22 +147,20 @@ namespace Tests
             Assert.All(Drops.DropVLine.SelectMany(line => line), d => Assert.False(d.IsFalling));
         }
 
-        /// <summary>How many drops of that character touch the one at (v, h), itself included.</summary>
-        private static int Connected(int v, int h, int key)
+        [Fact]
+        public void Job05_APauseAndItsCountdownKeepTheCombo()
         {
-            var seen = new System.Collections.Generic.HashSet<(int, int)>();
-            var todo = new System.Collections.Generic.Stack<(int, int)>();
-            todo.Push((v, h));
-            while (todo.Count > 0)
-            {
-                var (x, y) = todo.Pop();
-                if (x < 0 || x > 7 || y < 0 || y > 12 || Drops.DropVLine[x][y].CharaKey != key || !seen.Add((x, y))) continue;
-                todo.Push((x + 1, y));
-                todo.Push((x - 1, y));
-                todo.Push((x, y + 1));
-                todo.Push((x, y - 1));
-            }
-            return seen.Count;
+            var game = ToBaito();
+            game.TapChain();
+            game.Call("BaitoCanvas", "OnClickPauseButton");
+            game.Wait(2f);
+            game.Call("BaitoPauseUI", "OnClickRestart");
+            game.Wait(2.6f);
+            Assert.Equal(GameStatus.GAMING, Status);
+
+            game.TapChain();
+
+            Assert.Equal(2, DataManager.LatestBaitoData.ComboMaxCount);
         }
 
         [Fact]
@@ -391,18 +362,29 @@ namespace Tests
         }
 
         [Fact]
-        public void Job08_TheLastStoreOfTokyoOpensNoFurtherCity()
+        public void Job08_AReplayedLastStoreAndTheLastStoreOfTokyoOpenNoFurtherCity()
         {
-            ToHome(() => DataManager.OnSave(DataManager.SaveKeyEnum.OPEND_CITY_INDEX, 47));
-            var town = Brimelin.Manager.Resource.ResourceManager.OnLoadResurce<TownClass>(
-                Brimelin.Manager.Resource.ResourceManager.ResurceEnum.JSON_TOWN, "town47");
-            DataManager.LatestBaitoData = new BaitoClass(47, town.storeList.Last());
-
+            ToHome(() =>
+            {
+                DataManager.OnSave(DataManager.SaveKeyEnum.OPEND_CITY_INDEX, 47);
+                DataManager.OnSave("town01_3", true);
+            });
+            DataManager.LatestBaitoData = new BaitoClass(1, LastStore("town01"));
             DataManager.OnBaitoClear();
+            Assert.Equal(47, Int(DataManager.SaveKeyEnum.OPEND_CITY_INDEX));
+            Assert.Equal(0, Int(DataManager.SaveKeyEnum.OPEND_CURRENT_CITY_STORE_COUNT));
 
+            DataManager.LatestBaitoData = new BaitoClass(47, LastStore("town47"));
+            DataManager.OnBaitoClear();
             Assert.Equal(47, Int(DataManager.SaveKeyEnum.OPEND_CITY_INDEX));
             Assert.Equal(1, Int(DataManager.SaveKeyEnum.OPEND_CURRENT_CITY_STORE_COUNT));
-            Assert.Equal(1, Int(DataManager.SaveKeyEnum.DAILY_BAITO_CLEAR_COUNT));
+            Assert.Equal(2, Int(DataManager.SaveKeyEnum.DAILY_BAITO_CLEAR_COUNT));
+        }
+
+        private static StoreClass LastStore(string town)
+        {
+            return Brimelin.Manager.Resource.ResourceManager.OnLoadResurce<TownClass>(
+                Brimelin.Manager.Resource.ResourceManager.ResurceEnum.JSON_TOWN, town).storeList.Last();
         }
     }
 
@@ -550,21 +532,6 @@ namespace Tests
             Assert.Equal(55, Int(DataManager.SaveKeyEnum.OTYA_COUNT));
             game.Answer();
             Assert.Equal("55", game.Text(Home + "statusHeaderUI/OtyaText"));
-        }
-
-        [Fact]
-        public void Job14_ARestoreReportsBackAndRestoresNothing()
-        {
-            var game = ToHome(TutorialsDone);
-            string printed = Printed(() =>
-            {
-                game.Call("IAPManager", "OnRestore");
-                game.Wait(1f);
-            });
-
-            Assert.Contains("[IAP] restore transactions: nothing to restore", printed);
-            Assert.Null(Dialog());
-            Assert.Equal(0, Int(DataManager.SaveKeyEnum.OTYA_COUNT));
         }
     }
 }

@@ -47,7 +47,8 @@ namespace Brimelin.Manager.Data
             //
             // OPEND_CURRENT_CITY_STORE_COUNTを増やす
             // 
-            if (!OnGet<bool>(LatestBaitoData.CurrentStore.clearedKey, false))
+            bool isFirstClear = !OnGet<bool>(LatestBaitoData.CurrentStore.clearedKey, false);
+            if (isFirstClear)
             {
                 int openedCurrentCityStoreCount = OnGet<int>(SaveKeyEnum.OPEND_CURRENT_CITY_STORE_COUNT);
                 OnSave(SaveKeyEnum.OPEND_CURRENT_CITY_STORE_COUNT, openedCurrentCityStoreCount + 1);
@@ -86,12 +87,12 @@ namespace Brimelin.Manager.Data
             }
 
             //
-            // OPEND_CITY_INDEXを増やす
+            // OPEND_CITY_INDEXを増やす(最後の店舗の初回クリア時のみ)
             //
             TownClass town = ResourceManager.OnLoadResurce<TownClass>(ResourceManager.ResurceEnum.JSON_TOWN, city.townJsonFileName);
             StoreClass[] storeList = town.storeList;
             int storeIndex = int.Parse(LatestBaitoData.CurrentStore.clearedKey.Split('_')[1]);
-            if (storeList.Length == storeIndex && LatestBaitoData.CurrentCityIndex != 47) // 47は東京都で一旦終了
+            if (isFirstClear && storeList.Length == storeIndex && LatestBaitoData.CurrentCityIndex != 47) // 47は東京都で一旦終了
             {
                 OnSave(SaveKeyEnum.OPEND_CITY_INDEX, LatestBaitoData.CurrentCityIndex + 1);
 
