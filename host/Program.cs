@@ -1,7 +1,7 @@
 /*
- * The start: plays the engine's part. It boots the game's Boot scene and reads the commands of
- * shared/DESIGN.md from standard input, one a line, until the input ends or "quit"; after each
- * command it runs one frame.
+ * The start: plays the engine's part. It boots the game's Boot scene and reads the start's
+ * commands (README) from standard input, one a line, until the input ends or "quit"; the driver
+ * runs the frames that each command takes.
  */
 using System;
 using StandIn;

@@ -18,10 +18,7 @@ public class BackgroundRepeatUI : MonoBehaviour
     public enum RepeatEnum
     {
         STOP,
-        UP_LEFT,
         UP_RIGHT,
-        DOWN_LEFT,
-        DOWN_RIGHT,
     }
 
     private void Awake()
@@ -37,12 +34,9 @@ public class BackgroundRepeatUI : MonoBehaviour
         }
 
         //模様を右上へ動かすときは uvRect を左下へずらす
-        float horiDirection = (repeatType == RepeatEnum.UP_LEFT || repeatType == RepeatEnum.DOWN_LEFT) ? 1f : -1f;
-        float vertDirection = (repeatType == RepeatEnum.UP_LEFT || repeatType == RepeatEnum.UP_RIGHT) ? -1f : 1f;
-
         var tempRect = rawImage.uvRect;
-        float rectHori = Mathf.Repeat(tempRect.x + (horiDirection * bkgSpeed * Time.deltaTime), 1f);
-        float rectVert = Mathf.Repeat(tempRect.y + (vertDirection * bkgSpeed * Time.deltaTime), 1f);
+        float rectHori = Mathf.Repeat(tempRect.x - bkgSpeed * Time.deltaTime, 1f);
+        float rectVert = Mathf.Repeat(tempRect.y - bkgSpeed * Time.deltaTime, 1f);
         rawImage.uvRect = new Rect(rectHori, rectVert, tempRect.width, tempRect.height);
     }
 

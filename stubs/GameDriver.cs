@@ -1,8 +1,8 @@
 /*
  * The host's part of the engine stand-in, shared by the start (host/) and the tests: it boots the
- * game's Boot scene, runs frames and carries out the start's commands (shared/DESIGN.md, "The
- * start"): wait, show, click, tap, drag, call, pause, resume, network and quit. After each command
- * it runs one frame (a tap runs two: button down, then up).
+ * game's Boot scene, runs frames and carries out the start's commands: wait, show, click, tap,
+ * drag, call, pause, resume, network and quit. Wait runs its own frames, a tap two (button down,
+ * then up), show and quit none, every other command one.
  */
 using System;
 using System.Collections.Generic;
@@ -54,7 +54,14 @@ namespace StandIn
                     Report(output, Drag(arg1, float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)), "drag: no scroll view at " + arg1);
                     break;
                 case "call":
-                    Report(output, Call(arg1, words[2], words.Length > 3 ? words[3] : null), "call: no active " + arg1 + " with " + words[2]);
+                    try
+                    {
+                        Report(output, Call(arg1, words[2], words.Length > 3 ? words[3] : null), "call: no active " + arg1 + " with " + words[2]);
+                    }
+                    catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException || e is OverflowException)
+                    {
+                        output.WriteLine("call: " + words[3] + " is no argument " + words[2] + " takes");
+                    }
                     break;
                 case "pause":
                     Pause(true);
@@ -149,7 +156,7 @@ namespace StandIn
                         text.Append(i.enabled ? "]" : " (off)]");
                         break;
                     case Button b:
-                        text.Append(b.interactable ? " [button]" : " [button (off)]");
+                        text.Append(b.enabled && b.interactable ? " [button]" : " [button (off)]");
                         break;
                     case Animation anim when anim.isPlaying:
                         text.Append(" [playing ").Append(string.Join(", ", anim.PlayingClips)).Append(']');
@@ -273,7 +280,7 @@ namespace StandIn
             Frame();
         }
 
-        private static void Broadcast(string message, params object[] args)
+        internal static void Broadcast(string message, params object[] args)
         {
             foreach (Component c in World.AllObjectsInWorld().SelectMany(go => go.components).ToList()) World.SendMessage(c, message, args);
         }

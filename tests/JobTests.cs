@@ -1,5 +1,5 @@
 /*
- * One test a job of shared/JOBS.md, each started the way a player starts it: boot, then the
+ * One test a job, each started the way a player starts it: boot, then the
  * start's commands through the driver, with the game joined as it joins itself (scenes, managers).
  */
 using System;
@@ -304,6 +304,9 @@ namespace Tests
             game.Wait(5f);
             const string button = "GachaSceneMaker/gachaCanvas/gachaButton";
             Assert.Equal("初回無料", game.Text(button + "/0"));
+            Transform list = game.Find("GachaSceneMaker/gachaCanvas/gachaDetailCharasUI/charaBaseNodeObjList").transform;
+            int Listed() => Enumerable.Range(0, list.childCount).Count(i => list.GetChild(i).gameObject.activeSelf);
+            Assert.Equal(5 + 3, Listed());
 
             game.Click(button);
             game.Wait(1f);
@@ -315,6 +318,7 @@ namespace Tests
             Assert.NotEqual("", game.Text("GachaSceneMaker/gachaCanvas/gachaResultCharaNameText"));
             game.Click(button);
             Assert.Equal("✖50", game.Text(button + "/0"));
+            Assert.Equal(newChara ? 7 : 8, Listed());
         }
 
         [Fact]
@@ -406,6 +410,9 @@ namespace Tests
             Assert.Equal(154, Int(DataManager.SaveKeyEnum.STAMINA));
             Assert.Equal("154/160", game.Text(Home + "statusHeaderUI/StanimaText"));
             Assert.Contains("[AdMob] interstitial shown", printed);
+            // The ad's own pause and resume leave the next real resume its ad.
+            game.Pause(true);
+            Assert.Contains("[AdMob] interstitial shown", Printed(() => game.Pause(false)));
         }
 
         [Fact]
@@ -430,11 +437,11 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("OnClickTeamSelect", "TeamSelectSceneMaker")]
-        [InlineData("OnClickLevelUp", "PowerUpSceneMaker")]
-        [InlineData("OnClickMission", "MissionSceneMaker")]
-        [InlineData("OnClickGacha", "GachaSceneMaker")]
-        public void Job18_ReturnButtonOfEachScreenLoadsHome(string footerButton, string sceneMaker)
+        [InlineData("OnClickTeamSelect", "TeamSelectSceneMaker", GameManager.GameEventEnum.TEAM_SELECT)]
+        [InlineData("OnClickLevelUp", "PowerUpSceneMaker", GameManager.GameEventEnum.POWER_UP)]
+        [InlineData("OnClickMission", "MissionSceneMaker", GameManager.GameEventEnum.MISSION)]
+        [InlineData("OnClickGacha", "GachaSceneMaker", GameManager.GameEventEnum.GACHA)]
+        public void Job18_ReturnButtonOfEachScreenLoadsHome(string footerButton, string sceneMaker, GameManager.GameEventEnum screen)
         {
             var game = ToHome(TutorialsDone);
             game.Call("FooterUI", footerButton);
@@ -446,6 +453,8 @@ namespace Tests
 
             Assert.Null(game.Find(sceneMaker));
             Assert.Equal(GameManager.GameEventEnum.HOME, GameManager.CurrentGameEvent);
+            Assert.Equal(screen, GameManager.PreviousGameEvent);
+            Assert.Equal(new[] { GameManager.GameEventEnum.HOME, screen, GameManager.GameEventEnum.HOME }, GameManager.GameEventHistory.Take(3));
             Assert.Equal("ばいとエリア選択", game.Text(Home + "statusHeaderUI/screenNameText"));
         }
     }

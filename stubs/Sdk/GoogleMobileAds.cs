@@ -1,7 +1,8 @@
 /*
  * Stand-in for Google Mobile Ads (GoogleMobileAds.Api): test ads. A load succeeds on the next frame;
  * a rewarded video's Show raises opening, started, rewarded and closed, an interstitial's opening
- * and closed; a banner shows and hides. Only the members the game calls.
+ * and closed, each between the OnApplicationPause(true) and (false) that a full-screen ad brings
+ * on the phone; a banner shows and hides. Only the members the game calls.
  */
 using System;
 
@@ -43,8 +44,6 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type { get; set; }
-        public double Amount { get; set; }
     }
 
 // The test ads never fail to load and never leave the application.
@@ -142,8 +141,10 @@ namespace GoogleMobileAds.Api
             }
             loaded = false;
             Console.WriteLine("[AdMob] interstitial shown");
+            StandIn.GameDriver.Broadcast("OnApplicationPause", true);
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdClosed?.Invoke(this, EventArgs.Empty);
+            StandIn.GameDriver.Broadcast("OnApplicationPause", false);
         }
 
         public void Destroy()
@@ -207,12 +208,13 @@ namespace GoogleMobileAds.Api
                 return;
             }
             loaded = false;
-            var reward = new Reward { Type = "tea", Amount = 3 };
-            Console.WriteLine("[AdMob] rewarded video shown, reward " + reward.Amount + " " + reward.Type);
+            Console.WriteLine("[AdMob] rewarded video shown");
+            StandIn.GameDriver.Broadcast("OnApplicationPause", true);
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdStarted?.Invoke(this, EventArgs.Empty);
-            OnAdRewarded?.Invoke(this, reward);
+            OnAdRewarded?.Invoke(this, new Reward());
             OnAdClosed?.Invoke(this, EventArgs.Empty);
+            StandIn.GameDriver.Broadcast("OnApplicationPause", false);
         }
     }
 

@@ -122,12 +122,9 @@ namespace UnityEngine.Purchasing
 
         private class GooglePlayConfiguration : IGooglePlayConfiguration
         {
-            // Kept as the game gives it; the fake store checks no receipts.
-            internal string PublicKey { get; private set; }
-
+            // The fake store checks no receipts, so it needs no key.
             public void SetPublicKey(string key)
             {
-                PublicKey = key;
             }
         }
     }

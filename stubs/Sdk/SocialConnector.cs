@@ -1,6 +1,7 @@
 /*
  * Stand-in for SocialConnector (the native share sheet plugin): Share prints what it would share,
- * with the image path and whether that file exists. Only the members the game calls.
+ * with the image path and whether that file exists, between the OnApplicationPause(true) and
+ * (false) that the share sheet brings on the phone. Only the members the game calls.
  */
 using System;
 using System.IO;
@@ -25,6 +26,8 @@ namespace SocialConnector
                 line += " image=" + textureUrl + (File.Exists(textureUrl) ? " (exists)" : " (missing)");
             }
             Console.WriteLine(line);
+            StandIn.GameDriver.Broadcast("OnApplicationPause", true);
+            StandIn.GameDriver.Broadcast("OnApplicationPause", false);
         }
 
         // The message spans lines; print it on one.

@@ -4,7 +4,8 @@
  * (World.ClipSteps) half a second apart, the first at once, and ends half a second after its last
  * step (after half a second when it has none). A step is an animation event, the method of that
  * name called on every component of the Animation's object, or "show X", which sets the
- * descendant named X active, at scale one and, if it is a Selectable, interactable.
+ * descendant named X active, at scale one and, if it is a Selectable, interactable; a blank step
+ * only takes its half second.
  */
 using System;
 using System.Collections.Generic;

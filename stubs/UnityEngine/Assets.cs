@@ -153,7 +153,8 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        [NonSerialized] internal bool playing;
+        [NonSerialized] private bool playing;
+        [NonSerialized] private float playedAt;
 
         public AudioClip clip { get; set; }
 
@@ -163,12 +164,13 @@ namespace UnityEngine
 
         public bool loop { get; set; }
 
-        /// <summary>A blank clip has no samples, so only a looping source keeps playing.</summary>
-        public bool isPlaying => playing && loop;
+        /// <summary>A blank clip has no samples: a looping source plays until stopped, any other for half a second, as a clip without steps does.</summary>
+        public bool isPlaying => playing && (loop || World.Now < playedAt + 0.5f);
 
         public void Play()
         {
             playing = true;
+            playedAt = World.Now;
         }
 
         public void Stop()
@@ -179,16 +181,12 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        [NonSerialized] internal bool playing;
-
         public void Play()
         {
-            playing = true;
         }
 
         public void Stop()
         {
-            playing = false;
         }
 
         public void Emit(int count)

@@ -1,7 +1,7 @@
 /*
  * Stand-in for Resources, TextAsset, JsonUtility and PlayerPrefs. Resources.Load of a TextAsset
  * reads Resources/<path>.json from the build output; of a GameObject it gives a placeholder prefab
- * (see World.LoadPrefab); of art it gives a blank asset named after what was asked. JsonUtility
+ * (see World.LoadResource); of art it gives a blank asset named after what was asked. JsonUtility
  * hands on to System.Text.Json with public fields included. PlayerPrefs keeps int, float and
  * string values in one file under Application.persistentDataPath, read at start and written by
  * Save and on quit.

@@ -1,7 +1,7 @@
 /*
  * Stand-in for UnityEngine.Object and the inspector attributes. An object that has been destroyed
  * compares equal to null and converts to false, as Unity's native objects do. Instantiate copies
- * what Unity serializes (see World.Clone); Destroy takes effect at the end of the frame.
+ * what Unity serializes (see World.Instantiate); Destroy takes effect at the end of the frame.
  */
 using System;
 

@@ -3,8 +3,8 @@
  * the player loop (Awake and OnEnable when a component comes into being on an active object;
  * Start before the first Update; then Update, coroutines, animations, end of frame and destroys,
  * one frame being 1/60 s), the copying behind Instantiate, and the placeholders for the missing
- * scenes, prefabs, clips and art (shared/DESIGN.md section 4): the one table of scene roots, the
- * one table of clip steps, the field-filling rules and the growing of placeholder objects.
+ * scenes, prefabs, clips and art: the one table of scene roots, the one table of clip steps, the
+ * field-filling rules and the growing of placeholder objects.
  */
 using System;
 using System.Collections;
@@ -61,7 +61,8 @@ namespace UnityEngine
             ["ClickResultSuccessOKButton"] = new[] { "AnimClickOKButtonCmp" },
             ["FeverIn"] = new[] { "FeverFlareInEvent" },
             ["FeverOut"] = new[] { "FeverFadeOutCmpEvent" },
-            ["MeterBalloonIn"] = new[] { "AnimMeterBalloonInCmpEvent" },
+            // The balloon's end event comes after the lane has marked the runner over the screen: a blank first step.
+            ["MeterBalloonIn"] = new[] { "", "AnimMeterBalloonInCmpEvent" },
             ["DropAngry"] = new[] { "AnimAngryCmp" },
             ["DropBounce"] = new[] { "AnimBounceCmp" },
             ["DropDance"] = new[] { "AnimDanceCmpEvent" },
@@ -75,6 +76,15 @@ namespace UnityEngine
         private static readonly HashSet<string> OwnFields = new HashSet<string>
         {
             "BaitoDropUI.rectTf", "BaitoDropUI.charaImage", "SplitDropUI.rectTf", "SplitDropUI.charaImage",
+        };
+
+        /// <summary>A list's base node that the code finds again through its parent, which holds the list alone as in the scene.</summary>
+        private static readonly HashSet<string> ListBaseFields = new HashSet<string> { "GachaDetailCharasUI.charaBaseNodeObj" };
+
+        /// <summary>Components that sit in the scene on the object of a field, where no code adds them (they take its clip's steps).</summary>
+        private static readonly Dictionary<string, string> SceneComponents = new Dictionary<string, string>
+        {
+            ["BaitoLaneUI.meterBalloonUIAnim"] = "BaitoMeterBalloonUI",
         };
 
         internal static Assembly GameAssembly;
@@ -559,7 +569,7 @@ namespace UnityEngine
             return f.IsPublic && !f.IsDefined(typeof(HideInInspector));
         }
 
-        /// <summary>Fills each serialized field that is still null, as the missing scene or prefab would have (DESIGN 4c).</summary>
+        /// <summary>Fills each serialized field that is still null, as the missing scene or prefab would have.</summary>
         private static void Fill(Component c)
         {
             for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
@@ -588,6 +598,7 @@ namespace UnityEngine
                         value = ValueFor(c, f, ft);
                     }
                     if (value != null) f.SetValue(c, value);
+                    if (SceneComponents.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string onIt)) AddComponent(((Component)value).go, GameComponentType(onIt), true);
                     // A scroll view's content holds its first entry, which the lists copy.
                     if (c is UI.ScrollRect && f.Name == "content") NewChild(((Transform)value).go, "0");
                 }
@@ -608,7 +619,11 @@ namespace UnityEngine
                     Component found = t.go.components.FirstOrDefault(ft.IsInstanceOfType);
                     if (found != null) return found;
                 }
+                // One scene object serves two fields of one name: the one already made below.
+                Component made = FindDescendant(owner.transform, f.Name)?.go.components.FirstOrDefault(ft.IsInstanceOfType);
+                if (made != null) return made;
             }
+            if (ListBaseFields.Contains(f.DeclaringType.Name + "." + f.Name)) return NewChild(NewChild(owner.go, f.Name + "List"), f.Name);
             return NewFor(owner, ft, f.Name);
         }
 

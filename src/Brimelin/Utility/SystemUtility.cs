@@ -36,7 +36,6 @@ namespace Brimelin.Utility
         /// </summary>
         public static bool FullScreenMode
         {
-            get { return Screen.fullScreen; }
             set { Screen.fullScreen = value; }
         }
 
