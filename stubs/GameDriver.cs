@@ -280,7 +280,15 @@ namespace StandIn
             Frame();
         }
 
-        internal static void Broadcast(string message, params object[] args)
+        /// <summary>What takes the screen from the game (a full-screen ad, the share sheet) runs between OnApplicationPause(true) and (false), as on the phone.</summary>
+        internal static void OverTheGame(Action shown)
+        {
+            Broadcast("OnApplicationPause", true);
+            shown();
+            Broadcast("OnApplicationPause", false);
+        }
+
+        private static void Broadcast(string message, params object[] args)
         {
             foreach (Component c in World.AllObjectsInWorld().SelectMany(go => go.components).ToList()) World.SendMessage(c, message, args);
         }

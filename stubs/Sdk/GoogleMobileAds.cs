@@ -141,10 +141,11 @@ namespace GoogleMobileAds.Api
             }
             loaded = false;
             Console.WriteLine("[AdMob] interstitial shown");
-            StandIn.GameDriver.Broadcast("OnApplicationPause", true);
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
-            StandIn.GameDriver.Broadcast("OnApplicationPause", false);
+            StandIn.GameDriver.OverTheGame(() =>
+            {
+                OnAdOpening?.Invoke(this, EventArgs.Empty);
+                OnAdClosed?.Invoke(this, EventArgs.Empty);
+            });
         }
 
         public void Destroy()
@@ -209,12 +210,13 @@ namespace GoogleMobileAds.Api
             }
             loaded = false;
             Console.WriteLine("[AdMob] rewarded video shown");
-            StandIn.GameDriver.Broadcast("OnApplicationPause", true);
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
-            OnAdStarted?.Invoke(this, EventArgs.Empty);
-            OnAdRewarded?.Invoke(this, new Reward());
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
-            StandIn.GameDriver.Broadcast("OnApplicationPause", false);
+            StandIn.GameDriver.OverTheGame(() =>
+            {
+                OnAdOpening?.Invoke(this, EventArgs.Empty);
+                OnAdStarted?.Invoke(this, EventArgs.Empty);
+                OnAdRewarded?.Invoke(this, new Reward());
+                OnAdClosed?.Invoke(this, EventArgs.Empty);
+            });
         }
     }
 

@@ -25,9 +25,7 @@ namespace SocialConnector
             {
                 line += " image=" + textureUrl + (File.Exists(textureUrl) ? " (exists)" : " (missing)");
             }
-            Console.WriteLine(line);
-            StandIn.GameDriver.Broadcast("OnApplicationPause", true);
-            StandIn.GameDriver.Broadcast("OnApplicationPause", false);
+            StandIn.GameDriver.OverTheGame(() => Console.WriteLine(line));
         }
 
         // The message spans lines; print it on one.

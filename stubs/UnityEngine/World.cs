@@ -598,16 +598,22 @@ namespace UnityEngine
                         value = ValueFor(c, f, ft);
                     }
                     if (value != null) f.SetValue(c, value);
-                    if (SceneComponents.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string onIt)) AddComponent(((Component)value).go, GameComponentType(onIt), true);
+                    if (SceneComponents.TryGetValue(TableKey(f), out string onIt)) AddComponent(((Component)value).go, GameComponentType(onIt), true);
                     // A scroll view's content holds its first entry, which the lists copy.
                     if (c is UI.ScrollRect && f.Name == "content") NewChild(((Transform)value).go, "0");
                 }
             }
         }
 
+        /// <summary>A field as the tables above name it: "Type.field".</summary>
+        private static string TableKey(FieldInfo f)
+        {
+            return f.DeclaringType.Name + "." + f.Name;
+        }
+
         private static object ValueFor(Component owner, FieldInfo f, Type ft)
         {
-            if (OwnFields.Contains(f.DeclaringType.Name + "." + f.Name) || ft == typeof(Animation))
+            if (OwnFields.Contains(TableKey(f)) || ft == typeof(Animation))
             {
                 if (ft == typeof(RectTransform) || ft == typeof(Transform)) return owner.transform;
                 return owner.go.components.FirstOrDefault(ft.IsInstanceOfType) ?? AddComponent(owner.go, ft, true);
@@ -623,7 +629,7 @@ namespace UnityEngine
                 Component made = FindDescendant(owner.transform, f.Name)?.go.components.FirstOrDefault(ft.IsInstanceOfType);
                 if (made != null) return made;
             }
-            if (ListBaseFields.Contains(f.DeclaringType.Name + "." + f.Name)) return NewChild(NewChild(owner.go, f.Name + "List"), f.Name);
+            if (ListBaseFields.Contains(TableKey(f))) return NewChild(NewChild(owner.go, f.Name + "List"), f.Name);
             return NewFor(owner, ft, f.Name);
         }
 
