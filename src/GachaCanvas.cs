@@ -218,7 +218,8 @@ public class GachaCanvas : MonoBehaviour
             StoreClass latestStoreData = null; // 最新のお店のデータ
             // 所持する小判の配布数見込み
             selectedGachaCharaData = new CharaClass();
-            latestStoreData = ResourceManager.OnLoadResurce<TownClass>(ResourceManager.ResurceEnum.JSON_TOWN, currentCity.townJsonFileName).storeList[DataManager.OnGet<int>(DataManager.SaveKeyEnum.OPEND_CURRENT_CITY_STORE_COUNT)]; // 現在進行中の都市のレストラン一覧から最新のレストランデータを取得する。
+            StoreClass[] storeList = ResourceManager.OnLoadResurce<TownClass>(ResourceManager.ResurceEnum.JSON_TOWN, currentCity.townJsonFileName).storeList;
+            latestStoreData = storeList[Mathf.Min(DataManager.OnGet<int>(DataManager.SaveKeyEnum.OPEND_CURRENT_CITY_STORE_COUNT), storeList.Length - 1)]; // 現在進行中の都市のレストラン一覧から最新のレストランデータを取得する。全店舗クリア後は最後のレストラン。
             int kobanOnigiriValue = 0; // 配布対象の小判おにぎり
             if (gachaProbabilityValue <= 40) { kobanOnigiriValue = (int)(latestStoreData.targetPrice * Random.Range(3f, 4f));  selectedGachaCharaData.name = "大量の小判"; selectedGachaCharaData.singleSprite = kobanBoxSprite; } //大量の小判
             else if (gachaProbabilityValue <= 65) { kobanOnigiriValue = (int)(latestStoreData.targetPrice * Random.Range(1f, 1.2f)); selectedGachaCharaData.name = "小判の束"; selectedGachaCharaData.singleSprite = kobanBundleSprite; } //小判の束

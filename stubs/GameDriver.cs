@@ -2,7 +2,7 @@
  * The host's part of the engine stand-in, shared by the start (host/) and the tests: it boots the
  * game's Boot scene, runs frames and carries out the start's commands: wait, show, click, tap,
  * drag, call, pause, resume, network and quit. Wait runs its own frames, a tap two (button down,
- * then up), show and quit none, every other command one.
+ * then up), quit none, every other command one (show after it prints).
  */
 using System;
 using System.Collections.Generic;

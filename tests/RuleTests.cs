@@ -506,6 +506,25 @@ namespace Tests
             Assert.NotNull(UIManager.I.purchaseUIObject);
             Assert.Equal(10, Int(DataManager.SaveKeyEnum.OTYA_COUNT));
         }
+
+        [Fact]
+        public void Job13_OnceTheWholeMapIsClearedTheGoldFollowsTheLastStore()
+        {
+            var game = ToHome(() =>
+            {
+                TutorialsDone();
+                DataManager.OnSave(DataManager.SaveKeyEnum.OPEND_CITY_INDEX, 47);
+                DataManager.OnSave(DataManager.SaveKeyEnum.OPEND_CURRENT_CITY_STORE_COUNT, 10);
+                DataManager.OnSave(DataManager.SaveKeyEnum.GACHA_EXCUTED, true);
+                DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, 50);
+                DataManager.OnSave(DataManager.SaveKeyEnum.HOLDING_CHARA_KEY_LIST, Enumerable.Range(1, 10).ToArray());
+            });
+            game.Call("FooterUI", "OnClickGacha");
+            game.Wait(5f);
+
+            game.Click("GachaSceneMaker/gachaCanvas/gachaButton");
+            Assert.InRange(Gold, 120000000 * 0.2, 120000000 * 4);
+        }
     }
 
     public class StoreRuleTests

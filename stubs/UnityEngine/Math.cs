@@ -182,6 +182,7 @@ namespace UnityEngine
         internal static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int value) => Math.Abs(value);
+        public static int Min(int a, int b) => Math.Min(a, b);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static float Ceil(float f) => (float)Math.Ceiling(f);
