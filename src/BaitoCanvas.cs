@@ -250,6 +250,7 @@ public class BaitoCanvas : MonoBehaviour
         pauseUIObj.GetComponent<BaitoPauseUI>().OnInitUI();
 
         // ポーズ時にボタン等を押させないような設定を行う。
+        layer1RT.SetAsLastSibling();
         dropMakerUI.transform.SetAsFirstSibling();
 
     }
@@ -315,7 +316,7 @@ public class BaitoCanvas : MonoBehaviour
         var failureUIPrefab = ResourceManager.OnLoadResurce<GameObject>(
             ResourceManager.ResurceEnum.UI_BAITO, "BaitoFailureUI");
         var failureUIObj = Instantiate(failureUIPrefab, layer4, false);
-        failureUIObj.transform.SetAsFirstSibling();
+        failureUIObj.transform.SetAsLastSibling();
         failureUI = failureUIObj.GetComponent<BaitoFailureUI>();
         failureUI.OnInitUI();
     }
@@ -326,7 +327,7 @@ public class BaitoCanvas : MonoBehaviour
     public void OnInitRevivalReadyUI()
     {
         laneUI.OnInitRevival();
-        OnSwitchPauseButtonGrayScale(false);
+        OnSwitchPauseButtonGrayScale(true);
 
         // UIを表示する
         GameObject readyUI = Instantiate(ResourceManager.OnLoadResurce<GameObject>(ResourceManager.ResurceEnum.UI_BAITO, "BaitoReadyUI"), layer4, false);

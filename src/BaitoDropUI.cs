@@ -358,6 +358,8 @@ public class BaitoDropUI : MonoBehaviour
         }
 
         isExplosioned = false;
+        explosionWaitSinceTime = 0f;
+        explosionUpdateSinceTime = 0f;
         explosionStartPos = rectTf.anchoredPosition;
         Vector2 dir = (rectTf.anchoredPosition - touchedDropUI.RectTransformPosition).normalized;
         explosionEndPos = touchedDropUI.RectTransformPosition + dir * (Config.CANVAS_RERATIVE_HEIGHT * 0.75f);

@@ -133,9 +133,9 @@ public class BaitoEffectMakerUI : MonoBehaviour
         chainEffectObj.transform.SetAsLastSibling();
         chainEffectObj.GetComponent<RectTransform>().anchoredPosition = tochedDropRTfPos;
         Text text = chainEffectObj.transform.GetChild(0).GetComponent<Text>();
-        text.text = chainCount + " <size=" + (int)(text.fontSize * 0.75f) + ">連鎖!!</size>";
         float scaleValue = chainCount / 20f;
         text.fontSize = (int)Mathf.Lerp(50, 200, scaleValue);
+        text.text = chainCount + " <size=" + (int)(text.fontSize * 0.75f) + ">連鎖!!</size>";
         chainEffectObj.GetComponent<Animation>().Play("ChainEffect");
     }
     /// <summary>

@@ -195,7 +195,7 @@ public class BaitoLaneUI : MonoBehaviour
 	{
 		if (startSpeedUpGamingTime <= DataManager.LatestBaitoData.GamingTime)
 		{
-			Speed = 1f + DataManager.LatestBaitoData.GamingTime / startSpeedUpGamingTime;
+			Speed = 1f + (DataManager.LatestBaitoData.GamingTime - startSpeedUpGamingTime) / startSpeedUpGamingTime;
 		}
 		else
 		{
@@ -305,7 +305,7 @@ public class BaitoLaneUI : MonoBehaviour
 	/// </summary>
 	public void OnAddBackwardRunCharaByMissTouch()
 	{
-		if(BaitoSceneMaker.I.CurrentGameStatus == BaitoSceneMaker.GameStatusEnum.GAMING_FEVER)
+		if(BaitoSceneMaker.I.CurrentGameStatus != BaitoSceneMaker.GameStatusEnum.GAMING_FEVER)
 		{
 			addRunCharaBackwardValue += (laneHorizontalSpan / 10f);
 		}

@@ -1,7 +1,7 @@
 /*
  * Adapts a canvas laid out for a 1242 by 2208 reference to the real canvas size. OnInitOnce runs
  * once per app, records the canvas size in Config and turns the device safe area into header and
- * footer insets in reference units. Each instance's Awake then shifts, resizes and scales its
+ * footer insets in canvas units. Each instance's Awake then shifts, resizes and scales its
  * assigned rectangles along whichever axis differs from the reference. The adjustments add to the
  * current values, so applying them twice to one rectangle would double them.
  */
@@ -134,9 +134,9 @@ public class CanvasFitter : MonoBehaviour
     }
 
     /// <summary>
-    /// Insets are the safe-area margins as fractions of the display's pixel height, scaled to 2208
-    /// units. On a 2436-pixel display with a safe area from 102 to 2392, the header is 2208 ×
-    /// 44/2436 ≈ 39.9 and the footer 2208 × 102/2436 ≈ 92.5.
+    /// Insets are the safe-area margins as fractions of the display's pixel height, scaled to the
+    /// canvas height. On a 2436-pixel display with a 2689-high canvas and a safe area from 102 to
+    /// 2392, the header is 2689 × 44/2436 ≈ 48.6 and the footer 2689 × 102/2436 ≈ 112.6.
     /// </summary>
     private void InitSafeArea()
     {
@@ -153,7 +153,7 @@ public class CanvasFitter : MonoBehaviour
         anchorMax.x /= deviceSize.x; ;
         anchorMax.y /= deviceSize.y;
 
-        safeAreaHeader = 2208f * (1f - anchorMax.y);
-        safeAreaFooter = 2208f * (anchorMin.y);
+        safeAreaHeader = Config.CANVAS_RERATIVE_HEIGHT * (1f - anchorMax.y);
+        safeAreaFooter = Config.CANVAS_RERATIVE_HEIGHT * (anchorMin.y);
     }
 }

@@ -1,7 +1,7 @@
 /*
  * Plays the character's Animation clips by state and sets the RunLoop speed. RUN_PAUSE stores the
- * RunLoop state's time after stopping it. RUN_RESTART replays RunLoop and writes the stored time
- * back.
+ * RunLoop state's time before stopping it, as stopping rewinds it. RUN_RESTART replays RunLoop and
+ * writes the stored time back.
  */
 using UnityEngine;
 
@@ -21,7 +21,8 @@ public class CharaUI : MonoBehaviour
 
     public void OnSwitchAnim(CharaAnimEnum charaAnimType)
     {
-        // Every switch first stops whatever clip is playing.
+        // Every switch first stops whatever clip is playing; a pause reads RunLoop's time before that.
+        if (charaAnimType == CharaAnimEnum.RUN_PAUSE) runStateTime = charaAnim["RunLoop"].time;
         if (charaAnim.isPlaying) charaAnim.Stop();
         switch (charaAnimType)
         {
@@ -30,7 +31,7 @@ public class CharaUI : MonoBehaviour
             case CharaAnimEnum.RUN_LOOP: // 走行状態
                 charaAnim.Play("RunLoop"); break;
             case CharaAnimEnum.RUN_PAUSE: // ポーズ中断
-                charaAnim.Stop("RunLoop"); runStateTime = charaAnim["RunLoop"].time; break;
+                charaAnim.Stop("RunLoop"); break;
             case CharaAnimEnum.RUN_RESTART: // ポーズ再開
                 charaAnim.Play("RunLoop"); charaAnim["RunLoop"].time = runStateTime; break;
             case CharaAnimEnum.KNOCK_OUT: // ノックアウト

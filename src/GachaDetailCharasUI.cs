@@ -41,7 +41,7 @@ public class GachaDetailCharasUI : MonoBehaviour
             GameObject nodeObj = null;
             if (charaBaseNodeObj.transform.parent.childCount > nodeCount)
             {
-                nodeObj = charaBaseNodeObj.transform.parent.GetChild(0).gameObject;
+                nodeObj = charaBaseNodeObj.transform.parent.GetChild(nodeCount).gameObject;
             }
             else
             {
@@ -75,7 +75,7 @@ public class GachaDetailCharasUI : MonoBehaviour
             GameObject nodeObj = null;
             if (charaBaseNodeObj.transform.parent.childCount > nodeCount)
             {
-                nodeObj = charaBaseNodeObj.transform.parent.GetChild(0).gameObject;
+                nodeObj = charaBaseNodeObj.transform.parent.GetChild(nodeCount).gameObject;
             }
             else
             {

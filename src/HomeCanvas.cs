@@ -305,7 +305,7 @@ public class HomeCanvas : MonoBehaviour
                     {
                         BaseSingletonMonoBehaviour<UIManager>.I.OnInitDialogUI(
                                    BaseSingletonMonoBehaviour<UIManager>.I.CurrentParent,
-                                   DialogUI.DialogEnum.SUBMIT,
+                                   DialogUI.DialogEnum.SELECT,
                                    "レビューのお願い",
                                    "高評価のレビューを頂けると" + "\n" + "励みになります！",
                                    "レビューする",

@@ -135,7 +135,7 @@ public class MissionCanvas : MonoBehaviour
         GameObject taskBaseNodeObj = dailyContentRt.GetChild(0).gameObject;
         Text resetTimeText = taskBaseNodeObj.transform.GetChild(4).GetComponent<Text>();
         resetTimeText.text = "残り";
-        resetTimeText.text += System.DateTime.Now.Hour >= 23 ? string.Concat(60 - System.DateTime.Now.Minute, "分") : string.Concat(23 - System.DateTime.Now.Hour, "時間", 60 - System.DateTime.Now.Minute, "分");
+        resetTimeText.text += System.DateTime.Now.Hour >= 23 ? string.Concat(60 - System.DateTime.Now.Minute, "分") : string.Concat(23 - System.DateTime.Now.Hour + (60 - System.DateTime.Now.Minute) / 60, "時間", (60 - System.DateTime.Now.Minute) % 60, "分");
         for (int i = 0; i < MissionManager.MissionData.dailyTaskList.Length; i++) {
             MissionTaskClass missionTask = MissionManager.MissionData.dailyTaskList[i];
 
@@ -244,7 +244,7 @@ public class MissionCanvas : MonoBehaviour
         System.TimeSpan diffTimeSpan = weeklyResetDateTime.Date - System.DateTime.Now.Date;
         if (diffTimeSpan.Days == 0) {
             resetTimeText.text = "残り";
-            resetTimeText.text += System.DateTime.Now.Hour >= 23 ? string.Concat(60 - System.DateTime.Now.Minute, "分") : string.Concat(23 - System.DateTime.Now.Hour, "時間", 60 - System.DateTime.Now.Minute, "分");
+            resetTimeText.text += System.DateTime.Now.Hour >= 23 ? string.Concat(60 - System.DateTime.Now.Minute, "分") : string.Concat(23 - System.DateTime.Now.Hour + (60 - System.DateTime.Now.Minute) / 60, "時間", (60 - System.DateTime.Now.Minute) % 60, "分");
         } else {
             resetTimeText.text = "期限" + weeklyResetDateTime.Month + "月" + weeklyResetDateTime.Day + "日(土)";
         }

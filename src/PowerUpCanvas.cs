@@ -89,7 +89,7 @@ public class PowerUpCanvas : MonoBehaviour
                 charaObj.transform.GetChild(5).GetComponent<Button>().onClick.RemoveAllListeners();
                 charaObj.transform.GetChild(5).GetComponent<Button>().onClick.AddListener(() =>
                 {
-                    if (isProccessing && gold >= charaPrice && charaLevel < 100) { return; }
+                    if (isProccessing || gold < charaPrice || charaLevel >= 100) { return; }
                     isProccessing = true;
 
                     Animation anim = charaObj.GetComponent<Animation>();

@@ -207,6 +207,8 @@ public class PurchaseUI : MonoBehaviour
             rewardButton.interactable = enableReward;
             //GrayScale切り替え
             rewardButton.image.material = enableReward ? null : grayScaleMat;
+            //クールタイムが明けていればクリックアクションと説明も戻す
+            if (enableReward) InitRewardMovieUI();
         }
         //切り替えの場合でもリワード動画の視聴ができない場合はグレースケール状態をキープ
         else

@@ -24,7 +24,7 @@ public class SelectCityNodeUI : MonoBehaviour
 
     private void Start()
     {
-        screenHalfWidth = Camera.main.orthographicSize / 2;
+        screenHalfWidth = Camera.main.orthographicSize * Camera.main.aspect;
         activeDiff = screenHalfWidth / 3;
         selectButton = GetComponent<Button>();
     }

@@ -150,7 +150,7 @@ public class SelectStoreUI : MonoBehaviour
     /// <param name="cityIndex"></param>
     public void OnChangeCityIndex(int cityIndex)
     {
-        if (selectStoreScrollViewUI.gameObject.activeSelf)
+        if (cityIndex != currentCityIndex && selectStoreScrollViewUI.gameObject.activeSelf)
         {
             OnHide();
         }

@@ -213,7 +213,7 @@ public class StatusHeaderUI : MonoBehaviour
         // local variable
         float deltaTime = 0;
         int thisProcessNumber = graduallySetStaminaCallCount;
-        float graduallyTime = GetGraduallyTimeByValue(Mathf.Abs(staminaMax - staminaNow));
+        float graduallyTime = GetGraduallyTimeByValue(Mathf.Abs(staminaNow - prevStamina));
 
         // 増加叫んだら
         if(prevStamina < staminaNow)
@@ -276,6 +276,13 @@ public class StatusHeaderUI : MonoBehaviour
         // 増加かどうか
         bool isIncrease = prevOtyaCount < otyaCountNow;
 
+        // 増加叫んだら
+        if (isIncrease)
+        {
+            // SE
+            SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_STAMINA_UP, 0);
+        }
+
         // while
         while (deltaTime <= graduallyTime)
         {
@@ -284,13 +291,6 @@ public class StatusHeaderUI : MonoBehaviour
 
             // 別のコールに上書きされてたらreturn
             if (thisProcessNumber < graduallySetOtyaCallCount) yield break;
-
-            // 増加叫んだら
-            if (isIncrease)
-            {
-                // SE
-                SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_STAMINA_UP, 0);
-            }
 
             deltaTime += Time.deltaTime;
 
@@ -336,6 +336,13 @@ public class StatusHeaderUI : MonoBehaviour
         // 増加かどうか
         bool isIncrease = prevGoldCount < goldNow;
 
+        // 増加叫んだら
+        if (isIncrease)
+        {
+            // SE
+            SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_KOBAN_GET, 0);
+        }
+
         // while
         while (deltaTime <= graduallyTime)
         {
@@ -344,13 +351,6 @@ public class StatusHeaderUI : MonoBehaviour
             
             // 別のコールに上書きされてたらreturn
             if (thisProcessNumber < graduallySetGoldCallCount) yield break;
-
-            // 増加叫んだら
-            if (isIncrease)
-            {
-                // SE
-                SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_KOBAN_GET, 0);
-            }
 
             deltaTime += Time.deltaTime;
 

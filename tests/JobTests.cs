@@ -130,16 +130,21 @@ namespace Tests
         public void Job06_PauseResumesWithACountdownAndGivingUpGoesHome()
         {
             var game = ToBaito();
+            AnimationState run = ((CharaUI)UnityEngine.Object.FindObjectOfType(typeof(CharaUI))).GetComponent<Animation>()["RunLoop"];
+            float ran = run.time;
 
             game.Call("BaitoCanvas", "OnClickPauseButton");
             Assert.Equal(GameStatus.GAME_PAUSE, Status);
+            Transform layer = game.Find("BaitoSceneMaker/baitoCanvas/layer1RT").transform;
             Assert.NotNull(game.Find("BaitoSceneMaker/baitoCanvas/layer1RT/BaitoPauseUI(Clone)"));
+            Assert.Same(layer, layer.parent.GetChild(layer.parent.childCount - 1));
 
             game.Call("BaitoPauseUI", "OnClickRestart");
             game.Wait(1.6f);
             Assert.Equal("再開", game.Text("BaitoSceneMaker/baitoCanvas/layer4/BaitoReadyUI(Clone)/CountText"));
             game.Wait(1f);
             Assert.Equal(GameStatus.GAMING, Status);
+            Assert.True(run.time > ran + 2.5f);
 
             game.Call("BaitoCanvas", "OnClickPauseButton");
             game.Call("BaitoPauseUI", "OnClickGiveUp");
@@ -429,6 +434,12 @@ namespace Tests
             game.Wait(6f);
             Assert.Equal("bgm_main", bgm.clip.name);
             Assert.Equal(0.5f, bgm.volume, 2);
+
+            SoundManager.I.OnStopBGM(0.5f);
+            game.Wait(0.25f);
+            SoundManager.I.OnPlay(SoundManager.SoundEnum.BGM_TITLE);
+            game.Wait(1f);
+            Assert.True(bgm.isPlaying);
 
             SoundManager.I.OnStopBGM(0.5f);
             game.Wait(1f);

@@ -178,6 +178,20 @@ namespace Tests
             Assert.Equal(0f, BaitoSceneMaker.I.baitoCanvas.feverUI.FeverFixFillAmount);
             Assert.NotEqual(Vector2.zero, game.Find("BaitoSceneMaker/baitoCanvas/layer1RT").GetComponent<RectTransform>().anchoredPosition);
             Assert.Equal(price, BaitoSceneMaker.I.baitoCanvas.baitoTargetPriceUI.decreatedTragetPrice);
+
+            // Each miss pushes the runner back a tenth of the lane: ten of them and the enemy catches it.
+            for (int i = 0; i < 9; i++) game.TapDrop(lonely);
+            game.Wait(2f);
+            Assert.Equal(GameStatus.RESULT_FAILURE, Status);
+        }
+
+        [Fact]
+        public void Job05_TheRunnerSpeedsUpGraduallyFromItsStartTime()
+        {
+            var game = ToBaito();
+            DataManager.LatestBaitoData.GamingTime = 180f;
+            game.Frame();
+            Assert.InRange(BaitoSceneMaker.I.baitoCanvas.laneUI.Speed, 1f, 1.01f);
         }
 
         [Fact]
@@ -330,6 +344,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Job08_ATalkOpenedAsTheLastOneEndsStaysOnScreen()
+        {
+            var game = ToHome(TutorialsDone);
+            Transform parent = UIManager.I.CurrentParent;
+            UIManager.I.OnInitTalkUI(parent, TalkUI.TalkEnum.BAITO_FAILURE,
+                () => UIManager.I.OnInitTalkUI(parent, TalkUI.TalkEnum.NEXT_CITY, null, null, "鹿児島県"));
+            TalkUI first = UIManager.I.talkUI;
+
+            for (int i = 0; i < 3 && UIManager.I.talkUI == first; i++) game.Call("TalkUI", "OnClickScreen");
+            game.Wait(1f);
+
+            Assert.True(first == null);
+            Assert.True(UIManager.I.talkUI != null);
+            Assert.Contains("鹿児島県", game.Text(PathOf(UIManager.I.talkUI) + "/messageText"));
+        }
+
+        [Fact]
         public void Job08_TheFirstClearLeadsThroughTheLevelUpTutorials()
         {
             var game = ToHome(() =>
@@ -425,6 +456,26 @@ namespace Tests
             Assert.False(game.Click(canvas + "holdingCharaBaseNode/5"));
             Assert.Equal("MAX", game.Text(canvas + "holdingCharaBaseNode(Clone)/3"));
             Assert.Equal("", game.Text(canvas + "holdingCharaBaseNode(Clone)/6"));
+        }
+
+        [Fact]
+        public void Job11_TwoQuickLevelUpsAtNinetyNineStopAtTheCap()
+        {
+            var game = ToHome(() =>
+            {
+                TutorialsDone();
+                DataManager.OnSave(DataManager.SaveKeyEnum.GOLD, 10000000L);
+                DataManager.OnSave(DataManager.SaveInitialKeyEnum.CHARA_LEVEL, "1", 99);
+            });
+            game.Call("FooterUI", "OnClickLevelUp");
+            game.Wait(5f);
+            const string button = "PowerUpSceneMaker/powerUpCanvas/holdingCharaBaseNode/5";
+
+            Assert.True(game.Click(button));
+            game.Click(button);
+            game.Wait(3f);
+
+            Assert.Equal(100, DataManager.OnGet<int>(DataManager.SaveInitialKeyEnum.CHARA_LEVEL, "1"));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 /*
- * Stand-in for the legacy Animation component and AnimationCurve. The clips themselves are missing:
+ * Stand-in for the legacy Animation component and AnimationCurve. Stop rewinds what it stops, as in
+ * Unity. The clips themselves are missing:
  * a clip whose name contains "loop" (any case) plays until stopped; any other clip runs its steps
  * (World.ClipSteps) half a second apart, the first at once, and ends half a second after its last
  * step (after half a second when it has none). A step is an animation event, the method of that
@@ -59,12 +60,18 @@ namespace UnityEngine
 
         public void Stop()
         {
-            foreach (AnimationState state in states.Values) state.playing = false;
+            foreach (AnimationState state in states.Values) Rewind(state);
         }
 
         public void Stop(string name)
         {
-            if (states.TryGetValue(name, out AnimationState state)) state.playing = false;
+            if (states.TryGetValue(name, out AnimationState state)) Rewind(state);
+        }
+
+        private static void Rewind(AnimationState state)
+        {
+            state.playing = false;
+            state.time = 0f;
         }
 
         /// <summary>Runs the steps that are due and ends the clip; false once nothing plays.</summary>

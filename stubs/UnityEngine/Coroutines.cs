@@ -2,7 +2,7 @@
  * Stand-in for coroutines and their yield instructions. StartCoroutine runs the first step at once;
  * a yielded IEnumerator runs nested at once; WaitForSeconds, WaitForEndOfFrame, AsyncOperation and
  * Coroutine wait; anything else (null included) waits one frame. A coroutine stops when its owner
- * is destroyed or deactivated.
+ * is destroyed or deactivated, or by StopCoroutine.
  */
 using System;
 using System.Collections;

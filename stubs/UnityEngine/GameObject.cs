@@ -184,5 +184,10 @@ namespace UnityEngine
             }
             return World.StartCoroutine(this, routine);
         }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            routine.done = true;
+        }
     }
 }

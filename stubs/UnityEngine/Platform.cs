@@ -185,6 +185,8 @@ namespace UnityEngine
 
         public float orthographicSize { get; set; } = 5f;
 
+        public float aspect => (float)Screen.width / Screen.height;
+
         public static Camera main
         {
             get

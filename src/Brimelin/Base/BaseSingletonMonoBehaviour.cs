@@ -1,8 +1,8 @@
 /*
  * Gives each component type T one static instance. The accessor finds an existing one in the
  * loaded scenes or, for manager types, creates a tagged GameObject that carries it. Awake
- * registers the instance, removes duplicate components and keeps manager-tagged objects alive
- * across scene loads.
+ * registers the instance, removes duplicate components and keeps the instance's manager-tagged
+ * object alive across scene loads.
  */
 using UnityEngine;
 
@@ -35,6 +35,8 @@ namespace Brimelin.Base
 
         virtual protected void Awake() {
             InitInstance();
+            // 破棄された重複インスタンスのオブジェクトはシーンと共に破棄させる
+            if (this != I) return;
             var tag = gameObject.tag;
             switch (tag)
             {

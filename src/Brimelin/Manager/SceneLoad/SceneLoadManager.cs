@@ -238,8 +238,8 @@ namespace Brimelin.Manager.SceneLoad
             // 複数シーンの読み込みでなければ、他シーンを破棄する
             if (m_loadSceneMode == LoadSceneModeEnum.SINGLE)
             {
-                // クリア対象の特定
-                for (int i = 0; i < SceneManager.sceneCount; i++)
+                // クリア対象の特定(破棄で後ろのシーンの番号が詰まるため、末尾から辿る)
+                for (int i = SceneManager.sceneCount - 1; i >= 0; i--)
                 {
                     string s = SceneManager.GetSceneAt(i).name;
 

@@ -15,6 +15,7 @@ namespace Brimelin.Manager.Sound
 
         [Header("BGM")]
         [SerializeField] AudioSource BGMAudioSource;    // BGM用（停止中に呼ばれると、その曲の冒頭から流れだすため、enum管理しステータスを保持の為、Source単体）
+        private Coroutine BGMFadeCoroutine;             // BGMのフェード（次のフェードの開始時に止める）
 
         [Header("SE")]
         private List<AudioSource> SEAudioSourceList;     // SE用（同時複数再生を行う為、Source複数）
@@ -107,7 +108,8 @@ namespace Brimelin.Manager.Sound
                     BGMAudioSource.Play();
                 }
 
-                StartCoroutine(FadeVolume(BGMAudioSource, fadeTime, soundClip.Volume));
+                if (BGMFadeCoroutine != null) StopCoroutine(BGMFadeCoroutine);
+                BGMFadeCoroutine = StartCoroutine(FadeVolume(BGMAudioSource, fadeTime, soundClip.Volume));
             }
             else
             {
@@ -152,7 +154,8 @@ namespace Brimelin.Manager.Sound
         /// </summary>
 		public void OnStopBGM(float fadeTime = 1f)
         {
-            StartCoroutine(FadeVolume(BGMAudioSource, fadeTime, 0f));
+            if (BGMFadeCoroutine != null) StopCoroutine(BGMFadeCoroutine);
+            BGMFadeCoroutine = StartCoroutine(FadeVolume(BGMAudioSource, fadeTime, 0f));
         }
 
         /// <summary>
@@ -164,7 +167,7 @@ namespace Brimelin.Manager.Sound
 
             foreach (AudioSource se in SEAudioSourceList)
             {
-                if (se.clip.name == soundClip.Clip.name)
+                if (se.isPlaying && se.clip.name == soundClip.Clip.name)
                 {
                     StartCoroutine(FadeVolume(se, fadeTime, 0f));
                     break;

@@ -35,13 +35,13 @@ namespace Brimelin.Manager.UI
         /// </summary>
         [HideInInspector] public GameObject purchaseUIObject = null;
         /// <summary>
-        /// Component of the most recent tutorial overlay. The tutorial close lambda destroys
-        /// whatever object this field refers to when it runs.
+        /// Component of the most recent tutorial overlay. Each tutorial's close lambda destroys its
+        /// own overlay, whatever this field refers to by then.
         /// </summary>
         [HideInInspector] public TutorialUI tutorialUI = null;
         /// <summary>
-        /// Component of the most recent talk overlay. The talk close lambda destroys whatever
-        /// object this field refers to when it runs.
+        /// Component of the most recent talk overlay. Each talk's close lambda destroys its own
+        /// overlay, whatever this field refers to by then.
         /// </summary>
         [HideInInspector] public TalkUI talkUI = null;
         /// <summary>
@@ -167,7 +167,7 @@ namespace Brimelin.Manager.UI
             tutorialUI = tutorialUIObject.GetComponent<TutorialUI>();
             _afterUIOutFunc += () =>
             {
-                Destroy(tutorialUI.gameObject);
+                Destroy(tutorialUIObject);
                 // In the BAITO event the banner stays hidden after the tutorial closes; in every
                 // other event it is shown again.
                 if (GameManager.CurrentGameEvent != GameManager.GameEventEnum.BAITO)
@@ -197,11 +197,11 @@ namespace Brimelin.Manager.UI
             GameObject talkUIObject = (GameObject)Instantiate(talkUIResurce, parent, false);
             talkUIObject.transform.SetAsLastSibling();
             talkUI = talkUIObject.GetComponent<TalkUI>();
-            // The caller's code runs before the destroy and the banner restore, and the lambda
-            // reads the talkUI field at close time.
+            // The caller's code runs before the destroy and the banner restore; the lambda destroys
+            // this talk's own overlay even if the caller has opened the next one.
             _afterUIOutFunc += () =>
             {
-                Destroy(talkUI.gameObject);
+                Destroy(talkUIObject);
                 if (GameManager.CurrentGameEvent != GameManager.GameEventEnum.BAITO)
                 {
                     ThirdPartyManager.I.OnShowAdMobBanner();
