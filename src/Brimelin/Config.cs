@@ -80,7 +80,7 @@ namespace Brimelin
         /// Unlike the const sizes above, these static fields are not compiled into callers. They
         /// start equal to the fit size and can be reassigned at runtime.
         /// </summary>
-        public static int CANVAS_RERATIVE_WIDTH = 1242;
-        public static int CANVAS_RERATIVE_HEIGHT = 2208;
+        public static int CANVAS_RERATIVE_WIDTH = CANVAS_FIT_WIDTH;
+        public static int CANVAS_RERATIVE_HEIGHT = CANVAS_FIT_HEIGHT;
     }
 }

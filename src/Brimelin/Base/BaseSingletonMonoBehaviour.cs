@@ -18,10 +18,10 @@ namespace Brimelin.Base
                     instance = (T)FindObjectOfType(typeof(T));
                     if (instance == null) {
                         // Managerが属するクラスで、アタッチされていないならアタッチする
-                        var managerName = typeof(T).ToString().Split('.');
-                        if(managerName[1] == "Manager") {
+                        var typeNameParts = typeof(T).ToString().Split('.');
+                        if(typeNameParts[1] == "Manager") {
                             GameObject go = new GameObject();
-                            go.name = managerName[2] + "Manager";
+                            go.name = typeNameParts[2] + "Manager";
                             go.tag = "Manager";
                             go.layer = 2;
                             go.AddComponent<T>();
@@ -37,8 +37,7 @@ namespace Brimelin.Base
             InitInstance();
             // 破棄された重複インスタンスのオブジェクトはシーンと共に破棄させる
             if (this != I) return;
-            var tag = gameObject.tag;
-            switch (tag)
+            switch (gameObject.tag)
             {
                 case "Manager":
                 {

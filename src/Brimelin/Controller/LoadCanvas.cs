@@ -57,7 +57,7 @@ namespace Brimelin.Controller
                 yield return null;
             }
 
-            BaseSingletonMonoBehaviour<UIManager>.I.OnEndLoadingUI();
+            UIManager.I.OnEndLoadingUI();
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Brimelin.Controller
         /// </summary>
         private void AnimFadeInComp()
         {
-            BaseSingletonMonoBehaviour<UIManager>.I.OnInitLoadingUI(transform.GetChild(0), delegate()
+            UIManager.I.OnInitLoadingUI(transform.GetChild(0), delegate()
                 {
                     LoadSceneStatus = LoadSceneEnum.FADE_IN_COMPLETE;
                 }, delegate()

@@ -99,7 +99,7 @@ namespace Brimelin.Controller.Maker
         {
             OnSwitchBaitoStatus(GameStatusEnum.SECENE_INIT);
 
-            BaseSingletonMonoBehaviour<ThirdPartyManager>.I.OnHideAdMobBanner();
+            ThirdPartyManager.I.OnHideAdMobBanner();
         }
 
         /// <summary>
@@ -145,17 +145,17 @@ namespace Brimelin.Controller.Maker
                     break;
 
                 case GameStatusEnum.GAMING:
-                    BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.BGM_BAITO, 0.1f);
+                    SoundManager.I.OnPlay(SoundManager.SoundEnum.BGM_BAITO, 0.1f);
                     baitoCanvas.OnInitGamingUI();
                     break;
 
                 case GameStatusEnum.GAMING_FEVER:
-                    BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.BGM_BAITO_FEVER, 0);
+                    SoundManager.I.OnPlay(SoundManager.SoundEnum.BGM_BAITO_FEVER, 0);
                     baitoCanvas.OnInitFeverUI();
                     break;
 
                 case GameStatusEnum.GAME_PAUSE:
-                    BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.BGM_BAITO_PAUSE, 0);
+                    SoundManager.I.OnPlay(SoundManager.SoundEnum.BGM_BAITO_PAUSE, 0);
                     baitoCanvas.OnInitPauseUI();
                     break;
 
@@ -168,7 +168,7 @@ namespace Brimelin.Controller.Maker
                     break;
 
                 case GameStatusEnum.RESULT_FAILURE:
-                    BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.BGM_BAITO_FAILURE, 0);
+                    SoundManager.I.OnPlay(SoundManager.SoundEnum.BGM_BAITO_FAILURE, 0);
                     baitoCanvas.OnInitFailureUI();
                     break;
 
@@ -177,7 +177,7 @@ namespace Brimelin.Controller.Maker
                     break;
 
                 case GameStatusEnum.RESULT_SUCCESS:
-                    BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.BGM_BAITO_SUCCESS, 0);
+                    SoundManager.I.OnPlay(SoundManager.SoundEnum.BGM_BAITO_SUCCESS, 0);
                     baitoCanvas.OnInitResultSuccessUI();
                     break;
 

@@ -37,7 +37,7 @@ namespace Brimelin.Controller.Maker
         {
             StartCoroutine(CheckSceneEssential());
 
-            BaseSingletonMonoBehaviour<ThirdPartyManager>.I.OnShowAdMobBanner();
+            ThirdPartyManager.I.OnShowAdMobBanner();
         }
 
         /// <summary>

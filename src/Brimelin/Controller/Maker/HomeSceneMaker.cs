@@ -33,9 +33,9 @@ namespace Brimelin.Controller.Maker
         {
             StartCoroutine(CheckSceneEssential());
 
-            BaseSingletonMonoBehaviour<ThirdPartyManager>.I.OnShowAdMobBanner();
+            ThirdPartyManager.I.OnShowAdMobBanner();
 
-            BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.BGM_MAIN, 0.5f);
+            SoundManager.I.OnPlay(SoundManager.SoundEnum.BGM_MAIN, 0.5f);
         }
 
         /// <summary>
@@ -90,16 +90,14 @@ namespace Brimelin.Controller.Maker
 
                 for (int i = 0; i < charaDataList.Length; i++)
                 {
-                    int charaDataIndex = i;
-
-                    charaDataList[charaDataIndex].singleSprite = ResourceManager.OnLoadResurce<Sprite>(ResourceManager.ResurceEnum.SPRITE_CHARACTER, "chara_single_" + charaDataList[charaDataIndex].key);
-                    DataManager.CharaDic.Add(charaDataList[charaDataIndex].key, charaDataList[charaDataIndex]);
+                    charaDataList[i].singleSprite = ResourceManager.OnLoadResurce<Sprite>(ResourceManager.ResurceEnum.SPRITE_CHARACTER, "chara_single_" + charaDataList[i].key);
+                    DataManager.CharaDic.Add(charaDataList[i].key, charaDataList[i]);
 
                     yield return null;
                 }
             }
 
-            BaseSingletonMonoBehaviour<MissionManager>.I.OnInit();
+            MissionManager.I.OnInit();
 
             yield return homeCanvas.OnInitUI();
 

@@ -37,7 +37,7 @@ namespace Brimelin.Controller.Maker
 
             SystemUtility.FullScreenMode = true;
 
-            BaseSingletonMonoBehaviour<IAPManager>.I.OnInitializePurchasing();
+            IAPManager.I.OnInitializePurchasing();
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Brimelin.Controller.Maker
 
             SceneLoadManager.IsScenePrepareComplete = true;
 
-            BaseSingletonMonoBehaviour<ThirdPartyManager>.I.OnHideAdMobBanner();
+            ThirdPartyManager.I.OnHideAdMobBanner();
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Brimelin.Controller.Maker
         {
             isAppEssentialFailure = false;
 
-            BaseSingletonMonoBehaviour<UIManager>.I.OnInitLoadingUI(titleCanvas.transform.GetChild(0), delegate()
+            UIManager.I.OnInitLoadingUI(titleCanvas.transform.GetChild(0), delegate()
             {
                 OnStartCheckAppEssential();
             }, delegate()
@@ -100,12 +100,12 @@ namespace Brimelin.Controller.Maker
             {
                 isAppEssentialFailure = true;
 
-                BaseSingletonMonoBehaviour<UIManager>.I.OnEndLoadingUI();
+                UIManager.I.OnEndLoadingUI();
 
                 yield break;
             }
 
-            BaseSingletonMonoBehaviour<UIManager>.I.OnEndLoadingUI();
+            UIManager.I.OnEndLoadingUI();
         }
     }
 }

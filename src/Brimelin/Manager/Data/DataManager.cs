@@ -107,7 +107,7 @@ namespace Brimelin.Manager.Data
             //
             // city_index_XXのログ送信
             //
-            BaseSingletonMonoBehaviour<ThirdPartyManager>.I.OnFirebaseAnalyticsSendLogEvent("city_index_" + LatestBaitoData.CurrentCityIndex);
+            ThirdPartyManager.I.OnFirebaseAnalyticsSendLogEvent("city_index_" + LatestBaitoData.CurrentCityIndex);
         }
 
         /// <summary>
@@ -122,19 +122,19 @@ namespace Brimelin.Manager.Data
                     if (value is int[])
                     {
                         int[] intArray = (int[])value;
-                        string btString = "";
+                        string keyListString = "";
 
                         for (int i = 0; i < intArray.Length; i++)
                         {
-                            btString += intArray[i];
+                            keyListString += intArray[i];
 
                             if (i < intArray.Length - 1)
                             {
-                                btString += ",";
+                                keyListString += ",";
                             }
                         }
 
-                        OnSave(saveKeyEnum.ToString(), btString);
+                        OnSave(saveKeyEnum.ToString(), keyListString);
                     }
 
                     break;

@@ -33,7 +33,7 @@ namespace Brimelin.Manager.Game {
         // 現在のシーンが何なのかを示す列挙体
         public static GameEventEnum CurrentGameEvent {
             get {
-                if(GameEventHistory == null) GameEventHistory = new GameEventEnum[10];
+                if(GameEventHistory == null) GameEventHistory = new GameEventEnum[Config.GAME_EVENT_HISTORY_COUNT];
                 return GameEventHistory[0];
             }
         }
@@ -41,7 +41,7 @@ namespace Brimelin.Manager.Game {
         // 最後に読み込んだシーンが何なのかを示す列挙体
         public static GameEventEnum PreviousGameEvent {
             get {
-                if(GameEventHistory == null) GameEventHistory = new GameEventEnum[10];
+                if(GameEventHistory == null) GameEventHistory = new GameEventEnum[Config.GAME_EVENT_HISTORY_COUNT];
                 return GameEventHistory[1];
             }
         }
@@ -62,8 +62,7 @@ namespace Brimelin.Manager.Game {
         // イベント履歴を指定の数だけずらして解放する
         public void OnDecreaseEventHistory(int decreaseCount = 1) {
             for(int index = decreaseCount; index < GameEventHistory.Length; index++) {
-                GameEventEnum temp = GameEventHistory[index];
-                GameEventHistory[index - decreaseCount] = temp;
+                GameEventHistory[index - decreaseCount] = GameEventHistory[index];
             }
         }
 
@@ -72,22 +71,21 @@ namespace Brimelin.Manager.Game {
             // もし1度もシーンに入った事がない時はシーン名から履歴を生成する
             if(gameEvent != GameEventEnum.BOOT && CurrentGameEvent == GameEventEnum.BOOT && PreviousGameEvent == GameEventEnum.BOOT) {
                 string sceneName = SceneManager.GetActiveScene().name;
-                string tempStr = sceneName[0].ToString().ToUpper();
+                string eventName = sceneName[0].ToString().ToUpper();
                 for(int index = 1; index < sceneName.Length; index++) {
                     if(char.IsUpper(sceneName[index])) {
-                        tempStr += "_" + sceneName[index].ToString();
+                        eventName += "_" + sceneName[index].ToString();
                     } else {
-                        tempStr += sceneName[index].ToString().ToUpper();
+                        eventName += sceneName[index].ToString().ToUpper();
                     }
                 }
-                GameEventHistory[0] = (GameEventEnum)Enum.Parse(typeof(GameEventEnum), tempStr, true);
+                GameEventHistory[0] = (GameEventEnum)Enum.Parse(typeof(GameEventEnum), eventName, true);
                 loadcount++;
             }
 
             // 保存済みの履歴を追記する
             for(int index = GameEventHistory.Length - 1; index > 0; index--) {
-                GameEventEnum temp = GameEventHistory[index - 1];
-                GameEventHistory[index] = temp;
+                GameEventHistory[index] = GameEventHistory[index - 1];
             }
             GameEventHistory[0] = gameEvent;
 

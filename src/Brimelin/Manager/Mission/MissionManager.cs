@@ -65,8 +65,8 @@ namespace Brimelin.Manager.Mission {
         private bool IsNeedInitWeekMission{
             get{
                 int cacheYmd = DataManager.OnGet<int>(DataManager.SaveKeyEnum.WEEK_MISSION_YMD);
-                DateTime nextSundayDate = DateTime.Now.AddDays(6 - (int)(DateTime.Now.DayOfWeek));
-                int currentYmd = int.Parse(nextSundayDate.Year.ToString("0000") + nextSundayDate.Month.ToString("00") + nextSundayDate.Day.ToString("00") );
+                DateTime weeklyResetDate = DateTime.Now.AddDays(6 - (int)(DateTime.Now.DayOfWeek));
+                int currentYmd = int.Parse(weeklyResetDate.Year.ToString("0000") + weeklyResetDate.Month.ToString("00") + weeklyResetDate.Day.ToString("00") );
 
                 return (cacheYmd < currentYmd);
             }
@@ -142,8 +142,8 @@ namespace Brimelin.Manager.Mission {
         /// ウィークミッションデータ初期化
         /// </summary>
         private void InitWeekMissionSaveData() {
-            DateTime nextSundayDate = DateTime.Now.AddDays(6 - (int)(DateTime.Now.DayOfWeek));
-            int ymd = int.Parse(nextSundayDate.Year.ToString("0000") + nextSundayDate.Month.ToString("00") + nextSundayDate.Day.ToString("00") );
+            DateTime weeklyResetDate = DateTime.Now.AddDays(6 - (int)(DateTime.Now.DayOfWeek));
+            int ymd = int.Parse(weeklyResetDate.Year.ToString("0000") + weeklyResetDate.Month.ToString("00") + weeklyResetDate.Day.ToString("00") );
             DataManager.OnSave(
                 DataManager.SaveKeyEnum.WEEK_MISSION_YMD,
                 ymd,

@@ -73,11 +73,11 @@ namespace Brimelin.Manager.SceneLoad
             IsScenePrepareComplete = false;
 
             // 効率化の為、文字列をもとに enum を設定する
-            string[] s = sceneLoadEnum.ToString().Split(new char[] { '_' });
+            string[] words = sceneLoadEnum.ToString().Split(new char[] { '_' });
 
-            for (int i = 0; i < s.Length; i++)
+            for (int i = 0; i < words.Length; i++)
             {
-                switch (s[i])
+                switch (words[i])
                 {
                     case "NONE":
                         m_loadAnimMode = LoadAnimationModeEnum.NONE;
@@ -241,11 +241,11 @@ namespace Brimelin.Manager.SceneLoad
                 // クリア対象の特定(破棄で後ろのシーンの番号が詰まるため、末尾から辿る)
                 for (int i = SceneManager.sceneCount - 1; i >= 0; i--)
                 {
-                    string s = SceneManager.GetSceneAt(i).name;
+                    string sceneName = SceneManager.GetSceneAt(i).name;
 
-                    if (nextSceneName != s && s != "Load")
+                    if (nextSceneName != sceneName && sceneName != "Load")
                     {
-                        yield return SceneManager.UnloadSceneAsync(s);
+                        yield return SceneManager.UnloadSceneAsync(sceneName);
                     }
                 }
             }
@@ -274,9 +274,9 @@ namespace Brimelin.Manager.SceneLoad
         /// </summary>
         private void GameSceneLoaded()
         {
-            Component s = GameObject.Find(SceneManager.GetActiveScene().name + "SceneMaker").GetComponent(SceneManager.GetActiveScene().name + "SceneMaker");
-            MethodInfo methodInfo = s.GetType().GetMethod("OnGameSceneLoaded");
-            methodInfo.Invoke(s, null);
+            Component sceneMaker = GameObject.Find(SceneManager.GetActiveScene().name + "SceneMaker").GetComponent(SceneManager.GetActiveScene().name + "SceneMaker");
+            MethodInfo methodInfo = sceneMaker.GetType().GetMethod("OnGameSceneLoaded");
+            methodInfo.Invoke(sceneMaker, null);
         }
 
         /// <summary>
@@ -284,9 +284,9 @@ namespace Brimelin.Manager.SceneLoad
         /// </summary>
         private void GameEventSwitched()
         {
-            Component s = GameObject.Find(SceneManager.GetActiveScene().name + "SceneMaker").GetComponent(SceneManager.GetActiveScene().name + "SceneMaker");
-            MethodInfo methodInfo = s.GetType().GetMethod("OnGameEventSwitched");
-            methodInfo.Invoke(s, null);
+            Component sceneMaker = GameObject.Find(SceneManager.GetActiveScene().name + "SceneMaker").GetComponent(SceneManager.GetActiveScene().name + "SceneMaker");
+            MethodInfo methodInfo = sceneMaker.GetType().GetMethod("OnGameEventSwitched");
+            methodInfo.Invoke(sceneMaker, null);
         }
 
         /// <summary>

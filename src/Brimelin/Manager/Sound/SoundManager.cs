@@ -204,14 +204,14 @@ namespace Brimelin.Manager.Sound
         /// </summary>
 		private IEnumerator FadeVolume(AudioSource audioSource, float time, float volume = 0f)
         {
-            float deltaTime = 0f;
+            float elapsedTime = 0f;
             float defVolume = audioSource.volume;
 
-            while (time > deltaTime)
+            while (time > elapsedTime)
             {
-                deltaTime += Time.deltaTime;
+                elapsedTime += Time.deltaTime;
 
-                audioSource.volume = Mathf.Lerp(defVolume, volume, deltaTime / time);
+                audioSource.volume = Mathf.Lerp(defVolume, volume, elapsedTime / time);
                 yield return null;
             }
 

@@ -284,8 +284,8 @@ namespace Brimelin.Manager.ThirdParty
             Debug.Log("RequestAdMobMovie");
             // Loads into the static SDK instance with a fresh request and the unit id chosen in
             // Start. It requires Start to have assigned m_AdMobRewardMovie.
-            m_AdMobRewardMovie.LoadAd(BaseSingletonMonoBehaviour<ThirdPartyManager>.I.AdMobCreateRequest(), 
-                                      BaseSingletonMonoBehaviour<ThirdPartyManager>.I.m_AdMobRewardMovieUnitId);
+            m_AdMobRewardMovie.LoadAd(I.AdMobCreateRequest(), 
+                                      I.m_AdMobRewardMovieUnitId);
         }
 
         /// <summary>
@@ -435,7 +435,7 @@ namespace Brimelin.Manager.ThirdParty
             // callback and never starts the indicator.
             if (m_AdMobRewardMovie == null) yield break;
 
-            float deltaTime = 0;
+            float elapsedTime = 0;
             SystemUtility.OnIndicatorStart(false);
 
             // A load is requested only when none is ready, so a movie preloaded earlier is shown
@@ -448,14 +448,14 @@ namespace Brimelin.Manager.ThirdParty
             yield return null;
 
             // Polls once per frame and adds each frame's Time.deltaTime, checking the limit before
-            // the add. At 60 frames per second, about 600 frames pass before deltaTime exceeds 10
+            // the add. At 60 frames per second, about 600 frames pass before elapsedTime exceeds 10
             // and the error path runs. A load failure reported to HandleAdMobMovieFailedToLoad
             // clears the error callback but does not end this loop, which later times out without
             // running the callbacks again.
             while (m_AdMobRewardMovie.IsLoaded() == false)
             {
                 //10秒後
-                if (deltaTime > 10)
+                if (elapsedTime > Config.ADMOB_REWARD_MOVIE_LOADED_WAIT_MAXIMUM_TIME)
                 {
                     Debug.Log("AdMobRewardMovie Load Error.");
                     SystemUtility.OnIndicatorStop();
@@ -468,7 +468,7 @@ namespace Brimelin.Manager.ThirdParty
                     }
                     yield break;
                 }
-                deltaTime += Time.deltaTime;
+                elapsedTime += Time.deltaTime;
                 yield return null;
             }
 
@@ -506,7 +506,7 @@ namespace Brimelin.Manager.ThirdParty
 
             yield return null;
 
-            float deltaTime = 0f;
+            float elapsedTime = 0f;
             // Same polling as the reward movie, with a ten-second limit. A timeout only leaves the
             // loop: nothing is shown and no caller is told.
             if (this.m_AdMobInterstitial.IsLoaded() == false)
@@ -515,11 +515,11 @@ namespace Brimelin.Manager.ThirdParty
             }
             while (this.m_AdMobInterstitial.IsLoaded() == false)
             {
-                if (deltaTime > 10)
+                if (elapsedTime > Config.ADMOB_INTERSTITIAL_WAIT_MAXIMUM_TIME)
                 {
                     break;
                 }
-                deltaTime += Time.deltaTime;
+                elapsedTime += Time.deltaTime;
                 yield return null;
             }
             if (this.m_AdMobInterstitial.IsLoaded())

@@ -66,7 +66,7 @@ namespace Brimelin.Manager.UI
                 // GetComponent is used without a null check.
                 GameObject loadingUIResurce = ResourceManager.OnLoadResurce<GameObject>
                                                              (ResourceManager.ResurceEnum.UI_LOADING, "LoadingUI");
-                this.loadingUIObject = (GameObject)Instantiate(loadingUIResurce, parent, false);
+                this.loadingUIObject = Instantiate(loadingUIResurce, parent, false);
                 LoadingUI loadingUI = loadingUIObject.GetComponent<LoadingUI>();
                 // As the last sibling it is drawn in front of everything already under the parent.
                 loadingUI.transform.SetAsLastSibling();
@@ -115,7 +115,7 @@ namespace Brimelin.Manager.UI
                                                          (ResourceManager.ResurceEnum.UI_DIALOG, "DialogUI");
             // Every call makes a new dialog, so two calls in a row stack two dialogs, with the
             // newer one on top and recorded in CurrentDialogObject.
-            GameObject dialogUIObject = (GameObject)Instantiate(dialogUIResource, parent, false);
+            GameObject dialogUIObject = Instantiate(dialogUIResource, parent, false);
             this.CurrentDialogObject = dialogUIObject;
             dialogUIObject.transform.SetAsLastSibling();
             DialogUI dialogUI = dialogUIObject.GetComponent<DialogUI>();
@@ -138,7 +138,7 @@ namespace Brimelin.Manager.UI
                                                           (ResourceManager.ResurceEnum.UI_PURCHASE, "PurchaseUI");
             // Overwrites purchaseUIObject, so any earlier purchase overlay is no longer reachable
             // through the field.
-            this.purchaseUIObject = (GameObject)Instantiate(purchaseUIResurce, parent, false);
+            this.purchaseUIObject = Instantiate(purchaseUIResurce, parent, false);
             purchaseUIObject.transform.SetAsLastSibling();
             PurchaseUI purchaseUI = purchaseUIObject.GetComponent<PurchaseUI>();
             // Combining onto the caller's delegate runs the caller's code first and the destroy
@@ -162,7 +162,7 @@ namespace Brimelin.Manager.UI
             ThirdPartyManager.I.OnHideAdMobBanner();
             GameObject tutorialUIResurce = ResourceManager.OnLoadResurce<GameObject>
                                                           (ResourceManager.ResurceEnum.UI_TUTORIAL, "TutorialUI");
-            GameObject tutorialUIObject = (GameObject)Instantiate(tutorialUIResurce, parent, false);
+            GameObject tutorialUIObject = Instantiate(tutorialUIResurce, parent, false);
             tutorialUIObject.transform.SetAsLastSibling();
             tutorialUI = tutorialUIObject.GetComponent<TutorialUI>();
             _afterUIOutFunc += () =>
@@ -194,7 +194,7 @@ namespace Brimelin.Manager.UI
             ThirdPartyManager.I.OnHideAdMobBanner();
             GameObject talkUIResurce = ResourceManager.OnLoadResurce<GameObject>
                                                       (ResourceManager.ResurceEnum.UI_TALK, "TalkUI");
-            GameObject talkUIObject = (GameObject)Instantiate(talkUIResurce, parent, false);
+            GameObject talkUIObject = Instantiate(talkUIResurce, parent, false);
             talkUIObject.transform.SetAsLastSibling();
             talkUI = talkUIObject.GetComponent<TalkUI>();
             // The caller's code runs before the destroy and the banner restore; the lambda destroys
@@ -224,7 +224,7 @@ namespace Brimelin.Manager.UI
             GameObject menuUIResurce = ResourceManager.OnLoadResurce<GameObject>
                                                       (ResourceManager.ResurceEnum.UI_MENU, "MenuUI");
             // Each menu call creates its own instance, so several menus can be open at once.
-            GameObject menuUIObject = (GameObject)Instantiate(menuUIResurce, parent, false);
+            GameObject menuUIObject = Instantiate(menuUIResurce, parent, false);
             menuUIObject.transform.SetAsLastSibling();
             MenuUI menuUI = menuUIObject.GetComponent<MenuUI>();
             // Captures the local menuUIObject, so each menu's close destroys only that menu, even
@@ -249,7 +249,7 @@ namespace Brimelin.Manager.UI
                                                       (ResourceManager.ResurceEnum.OBJECT, "LerpParticleSystem");
             // Unlike the overlays, the particle object goes under this manager's own parent rather
             // than a parent the caller gives, and it is not moved to the last sibling.
-            GameObject lerpPSObject = (GameObject)Instantiate(lerpPSResurce, base.transform.parent, false);
+            GameObject lerpPSObject = Instantiate(lerpPSResurce, base.transform.parent, false);
             LerpParticleSystemController lerpPSController = lerpPSObject.GetComponent<LerpParticleSystemController>();
             afterUIOutFunc += () =>
             {
@@ -277,27 +277,27 @@ namespace Brimelin.Manager.UI
                     case GameManager.GameEventEnum.HOME:
                         // GetChild(0) throws if the canvas has no children, so each of these scene
                         // canvases needs at least one child.
-                        parent = BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.transform.GetChild(0);
+                        parent = HomeSceneMaker.I.homeCanvas.transform.GetChild(0);
                         break;
 
                     case GameManager.GameEventEnum.TEAM_SELECT:
-                        parent = BaseSingletonMonoBehaviour<TeamSelectSceneMaker>.I.teamSelectCanvas.transform.GetChild(0);
+                        parent = TeamSelectSceneMaker.I.teamSelectCanvas.transform.GetChild(0);
                         break;
 
                     case GameManager.GameEventEnum.POWER_UP:
-                        parent = BaseSingletonMonoBehaviour<PowerUpSceneMaker>.I.powerUpCanvas.transform.GetChild(0);
+                        parent = PowerUpSceneMaker.I.powerUpCanvas.transform.GetChild(0);
                         break;
 
                     case GameManager.GameEventEnum.MISSION:
-                        parent = BaseSingletonMonoBehaviour<MissionSceneMaker>.I.missionCanvas.transform.GetChild(0);
+                        parent = MissionSceneMaker.I.missionCanvas.transform.GetChild(0);
                         break;
 
                     case GameManager.GameEventEnum.GACHA:
-                        parent = BaseSingletonMonoBehaviour<GachaSceneMaker>.I.gachaCanvas.transform.GetChild(0);
+                        parent = GachaSceneMaker.I.gachaCanvas.transform.GetChild(0);
                         break;
 
                     case GameManager.GameEventEnum.BAITO:
-                        parent = BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.layer4;
+                        parent = BaitoSceneMaker.I.baitoCanvas.layer4;
                         break;
                 }
                 return parent;
@@ -318,23 +318,23 @@ namespace Brimelin.Manager.UI
                 switch (GameManager.CurrentGameEvent)
                 {
                     case GameManager.GameEventEnum.HOME:
-                        statusHeaderUI = BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.statusHeaderUI;
+                        statusHeaderUI = HomeSceneMaker.I.homeCanvas.statusHeaderUI;
                         break;
 
                     case GameManager.GameEventEnum.TEAM_SELECT:
-                        statusHeaderUI = BaseSingletonMonoBehaviour<TeamSelectSceneMaker>.I.teamSelectCanvas.statusHeaderUI;
+                        statusHeaderUI = TeamSelectSceneMaker.I.teamSelectCanvas.statusHeaderUI;
                         break;
 
                     case GameManager.GameEventEnum.POWER_UP:
-                        statusHeaderUI = BaseSingletonMonoBehaviour<PowerUpSceneMaker>.I.powerUpCanvas.statusHeaderUI;
+                        statusHeaderUI = PowerUpSceneMaker.I.powerUpCanvas.statusHeaderUI;
                         break;
 
                     case GameManager.GameEventEnum.MISSION:
-                        statusHeaderUI = BaseSingletonMonoBehaviour<MissionSceneMaker>.I.missionCanvas.statusHeaderUI;
+                        statusHeaderUI = MissionSceneMaker.I.missionCanvas.statusHeaderUI;
                         break;
 
                     case GameManager.GameEventEnum.GACHA:
-                        statusHeaderUI = BaseSingletonMonoBehaviour<GachaSceneMaker>.I.gachaCanvas.statusHeaderUI;
+                        statusHeaderUI = GachaSceneMaker.I.gachaCanvas.statusHeaderUI;
                         break;
                 }
                 return statusHeaderUI;
@@ -355,25 +355,25 @@ namespace Brimelin.Manager.UI
             switch (GameManager.CurrentGameEvent)
             {
                 case GameManager.GameEventEnum.HOME:
-                    StartCoroutine(BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.statusHeaderUI.OnGraduallySetOtyaUI(prevOtyaCount));
+                    StartCoroutine(HomeSceneMaker.I.homeCanvas.statusHeaderUI.OnGraduallySetOtyaUI(prevOtyaCount));
                     break;
                 case GameManager.GameEventEnum.TEAM_SELECT:
-                    StartCoroutine(BaseSingletonMonoBehaviour<TeamSelectSceneMaker>.I.teamSelectCanvas.statusHeaderUI.OnGraduallySetOtyaUI(prevOtyaCount));
+                    StartCoroutine(TeamSelectSceneMaker.I.teamSelectCanvas.statusHeaderUI.OnGraduallySetOtyaUI(prevOtyaCount));
                     break;
                 case GameManager.GameEventEnum.POWER_UP:
-                    StartCoroutine(BaseSingletonMonoBehaviour<PowerUpSceneMaker>.I.powerUpCanvas.statusHeaderUI.OnGraduallySetOtyaUI(prevOtyaCount));
+                    StartCoroutine(PowerUpSceneMaker.I.powerUpCanvas.statusHeaderUI.OnGraduallySetOtyaUI(prevOtyaCount));
                     break;
                 case GameManager.GameEventEnum.MISSION:
-                    StartCoroutine(BaseSingletonMonoBehaviour<MissionSceneMaker>.I.missionCanvas.statusHeaderUI.OnGraduallySetOtyaUI(prevOtyaCount));
+                    StartCoroutine(MissionSceneMaker.I.missionCanvas.statusHeaderUI.OnGraduallySetOtyaUI(prevOtyaCount));
                     break;
                 case GameManager.GameEventEnum.GACHA:
-                    StartCoroutine(BaseSingletonMonoBehaviour<GachaSceneMaker>.I.gachaCanvas.statusHeaderUI.OnGraduallySetOtyaUI(prevOtyaCount));
+                    StartCoroutine(GachaSceneMaker.I.gachaCanvas.statusHeaderUI.OnGraduallySetOtyaUI(prevOtyaCount));
                     break;
 
                 case GameManager.GameEventEnum.BAITO:
                     // BAITO has no status header here; it calls failureUI.OnCallbackIAP instead,
                     // and prevOtyaCount is unused.
-                    BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.failureUI.OnCallbackIAP();
+                    BaitoSceneMaker.I.baitoCanvas.failureUI.OnCallbackIAP();
                     break;
             }
         }
