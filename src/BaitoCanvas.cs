@@ -298,8 +298,8 @@ public class BaitoCanvas : MonoBehaviour
 
     public void OnInitResultSuccessUI()
     {
-        var successUI = ResourceManager.OnLoadResurce<GameObject>(ResourceManager.ResurceEnum.UI_BAITO,"BaitoResultSuccessUI");
-        ResultSuccessUIObj = Instantiate(successUI,layer4, false);
+        var successUIPrefab = ResourceManager.OnLoadResurce<GameObject>(ResourceManager.ResurceEnum.UI_BAITO,"BaitoResultSuccessUI");
+        ResultSuccessUIObj = Instantiate(successUIPrefab,layer4, false);
         ResultSuccessUIObj.transform.SetAsLastSibling();
 
         ResultSuccessUIObj.GetComponent<BaitoResultSuccessUI>().OnInitUI();

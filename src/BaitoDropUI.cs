@@ -243,7 +243,7 @@ public class BaitoDropUI : MonoBehaviour
     public void OnRecycleInit(int charaKey, int verticleLineNumber, int horizontalLineNumber, Vector2 respawnPos)
     {
         CharaKey = charaKey;
-        if (CharaKey == -1) {
+        if (CharaKey == Config.SPECIAL_CROSS_CHARA_KEY) {
             charaImage.sprite = BaitoSceneMaker.I.baitoCanvas.dropMakerUI.specialCrossDropSprite;
             gameObject.tag = "SpecialCrossDrop";
         } else {
@@ -289,7 +289,7 @@ public class BaitoDropUI : MonoBehaviour
             if (IsDeleteEnableDown)
                 BaitoSceneMaker.I.baitoCanvas.dropMakerUI.DropVLine[VerticleLineNumber][HorizontalLineNumber - 1].GetComponent<BaitoDropUI>().OnDelete(tapVerticleLineNumber, tapHorizontalLineNumber);
         } else {
-            if (CharaKey != -1)
+            if (CharaKey != Config.SPECIAL_CROSS_CHARA_KEY)
                 BaitoSceneMaker.I.baitoCanvas.dropMakerUI.LatestSpecialDropAllPower += DataManager.CharaDic[CharaKey.ToString()].CurrentPower;
         }
 
@@ -309,10 +309,10 @@ public class BaitoDropUI : MonoBehaviour
             anim.Stop();
 
         // 削除時のパーティクルを生成する
-        int CrossVTandHT = Mathf.Abs(VerticleLineNumber - tapVerticleLineNumber);
-        int CrossHTandHT = Mathf.Abs(HorizontalLineNumber - tapHorizontalLineNumber);
-        int crossDir = CrossVTandHT > CrossHTandHT ? CrossVTandHT : CrossHTandHT;
-        BaitoSceneMaker.I.baitoCanvas.effectMakerUI.OnInstSplitDrop(CharaKey.ToString(), transform.position, crossDir);
+        int verticalNumDistance = Mathf.Abs(VerticleLineNumber - tapVerticleLineNumber);
+        int horizontalNumDistance = Mathf.Abs(HorizontalLineNumber - tapHorizontalLineNumber);
+        int tapDistance = verticalNumDistance > horizontalNumDistance ? verticalNumDistance : horizontalNumDistance;
+        BaitoSceneMaker.I.baitoCanvas.effectMakerUI.OnInstSplitDrop(CharaKey.ToString(), transform.position, tapDistance);
     }
 
     /// <summary>
@@ -421,10 +421,10 @@ public class BaitoDropUI : MonoBehaviour
     private void ScreenOutFallingUpdate()
     {
         if (IsScreenOutFalling) {
-            float dir = VerticleLineNumber % 2 == 0 ? 2f : 1f;
-            dir = VerticleLineNumber % 3 == 0 ? 1.5f : dir;
-            rectTf.anchoredPosition -= Vector2.up * DataManager.LatestBaitoData.DropFallingSpeed * Time.deltaTime * dir; //落下運動を制御する
-            if (rectTf.anchoredPosition.y < 2208 - Config.CANVAS_RERATIVE_HEIGHT - DataManager.LatestBaitoData.DropRTfSizeDelta) //再スポーン処理の開始座標よりも下に移動したか
+            float fallingSpeedRate = VerticleLineNumber % 2 == 0 ? 2f : 1f;
+            fallingSpeedRate = VerticleLineNumber % 3 == 0 ? 1.5f : fallingSpeedRate;
+            rectTf.anchoredPosition -= Vector2.up * DataManager.LatestBaitoData.DropFallingSpeed * Time.deltaTime * fallingSpeedRate; //落下運動を制御する
+            if (rectTf.anchoredPosition.y < Config.CANVAS_FIT_HEIGHT - Config.CANVAS_RERATIVE_HEIGHT - DataManager.LatestBaitoData.DropRTfSizeDelta) //再スポーン処理の開始座標よりも下に移動したか
                 IsScreenOutFalling = false;
         }
     }
@@ -514,7 +514,7 @@ public class BaitoDropUI : MonoBehaviour
     /// </summary>
     private void ReplaceToSpecialCrossDrop()
     {
-        CharaKey = -1;
+        CharaKey = Config.SPECIAL_CROSS_CHARA_KEY;
         charaImage.sprite = BaitoSceneMaker.I.baitoCanvas.dropMakerUI.specialCrossDropSprite;
         gameObject.tag = "SpecialCrossDrop";
     }

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Brimelin;
 using Brimelin.Base;
 using Brimelin.Controller.Maker;
 using Brimelin.Manager.Data;
@@ -82,8 +83,8 @@ public class BaitoEffectMakerUI : MonoBehaviour
     /// </summary>
     /// <param name="charaKey">スプリットコールのイメージを設定するアイテム(ドロップ)のキャラクターのキー</param>
     /// <param name="respawnWorldPos">スプリットコールの開始位置となるキャンバス上の座標</param>
-    /// <param name="deleteNumber">削除数</param>
-    public void OnInstSplitDrop(string charaKey, Vector3 respawnWorldPos, int deleteNumber)
+    /// <param name="tapDistance">削除の起点からの距離</param>
+    public void OnInstSplitDrop(string charaKey, Vector3 respawnWorldPos, int tapDistance)
     {
         SplitDropUI splitDrop = null;
         foreach (var sd in RecycleSplitDropList) {
@@ -97,7 +98,7 @@ public class BaitoEffectMakerUI : MonoBehaviour
             splitDrop = inst.GetComponent<SplitDropUI>();
             RecycleSplitDropList.Add(splitDrop);
         }
-        StartCoroutine(splitDrop.OnInit(charaKey, respawnWorldPos, deleteNumber * 0.125f));
+        StartCoroutine(splitDrop.OnInit(charaKey, respawnWorldPos, tapDistance * Config.SPLIT_DROP_WAIT_TIME));
     }
 
     /// <summary>
@@ -105,9 +106,9 @@ public class BaitoEffectMakerUI : MonoBehaviour
     /// </summary>
     public void OnHideAllSplitDrop()
     {
-        foreach (var obj in RecycleSplitDropList)
-            if (obj.IsSpliting)
-                obj.OnHide();
+        foreach (var splitDrop in RecycleSplitDropList)
+            if (splitDrop.IsSpliting)
+                splitDrop.OnHide();
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using Brimelin;
 using Brimelin.Base;
 using Brimelin.Controller.Maker;
 using Brimelin.Manager.Data;
@@ -58,16 +59,16 @@ public class BaitoFailureUI : MonoBehaviour
 		titleImage.color = (titleImage.color - (Color.black * titleImage.color.a));
 
 		//無効扱いにしたい項目の初期化
-		foreach (var transform in InitScaleZeroTfList)
+		foreach (var tf in InitScaleZeroTfList)
 		{
-			transform.localScale = Vector3.zero;
+			tf.localScale = Vector3.zero;
 		}
 
 		//グレースケールON
 		SwitchGrayScale(true);
 
 		//復活ボタンのテキスト
-		revivalButtonText.text = ("お茶" + 3 + "杯で\n復活する");
+		revivalButtonText.text = ("お茶" + Config.BAITO_REVIVAL_OTYA_COUNT + "杯で\n復活する");
 
 		//演出スタート
 		uiAnim.Play("FailureIn");
@@ -114,12 +115,12 @@ public class BaitoFailureUI : MonoBehaviour
 		DataManager.LatestBaitoData.TotalPrice = (int)(DataManager.LatestBaitoData.CurrentStore.targetPrice - BaitoSceneMaker.I.baitoCanvas.baitoTargetPriceUI.decreatedTragetPrice);
 		BaitoSceneMaker.I.baitoCanvas.dropMakerUI.OnStartAllDropScreenOutFalling();
 
-		var laterCityIndex = (DataManager.LatestBaitoData.CurrentCityIndex - 1);
+		var cityListIndex = (DataManager.LatestBaitoData.CurrentCityIndex - 1);
 		var storeIndex = int.Parse(DataManager.LatestBaitoData.CurrentStore.clearedKey.Split('_')[1]);
 
 		ThirdPartyManager.I.OnFirebaseAnalyticsSendLogEvent("Failure - " +
 															DataManager.LatestBaitoData.CurrentCityIndex + ":" +
-															DataManager.MapData.cityList[laterCityIndex].cityName + " - " +
+															DataManager.MapData.cityList[cityListIndex].cityName + " - " +
 															storeIndex + ":" +
 															DataManager.LatestBaitoData.CurrentStore.storeName);
 
@@ -138,9 +139,9 @@ public class BaitoFailureUI : MonoBehaviour
 
 		var hasOtyaCount = DataManager.OnGet<int>(DataManager.SaveKeyEnum.OTYA_COUNT);
 
-		if (3 <= hasOtyaCount)
+		if (Config.BAITO_REVIVAL_OTYA_COUNT <= hasOtyaCount)
 		{
-			DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, (hasOtyaCount - 3));
+			DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, (hasOtyaCount - Config.BAITO_REVIVAL_OTYA_COUNT));
 
 			BaitoSceneMaker.I.OnSwitchBaitoStatus(BaitoSceneMaker.GameStatusEnum.REVIVAL_GAMING);
 		}
@@ -151,7 +152,7 @@ public class BaitoFailureUI : MonoBehaviour
 
 			UIManager.I.OnInitDialogUI(BaitoSceneMaker.I.baitoCanvas.layer4, DialogUI.DialogEnum.SELECT,
 										"お茶を不足しています。",
-										("復活するには\nお茶が" + 3 + "杯必要です。\nお茶購入画面を開きますか？"),
+										("復活するには\nお茶が" + Config.BAITO_REVIVAL_OTYA_COUNT + "杯必要です。\nお茶購入画面を開きますか？"),
 										"開く",
 										"やめとく",
 										() =>

@@ -1,3 +1,4 @@
+using Brimelin;
 using Brimelin.Base;
 using Brimelin.Controller.Maker;
 using Brimelin.Manager.Resource;
@@ -28,12 +29,12 @@ public class BaitoFeverUI : MonoBehaviour
 	private float bkgSpeed = -0.1f;
 
 	//コンボ数制限判定
-	private float comboJudgeRestTime = 1f;
+	private float comboJudgeRestTime = Config.BAITO_DROP_COMBO_TIME_JUDGE_SEC;
 	//背景スクロール数
 	private float rectHori = -1f;
 	private float rectVert = -1f;
 
-	private float feveringRestTime = 10f;
+	private float feveringRestTime = Config.FEVERING_TIME_SEC;
 	private bool isInited = false;
 
 	[HideInInspector] public int FeverJudgeComboCount;
@@ -82,7 +83,7 @@ public class BaitoFeverUI : MonoBehaviour
 		set
 		{
 			comboJudgeRestTime = value;
-			comboGuageImage.fillAmount = Mathf.Lerp(0f, 1f, (comboJudgeRestTime / 1f));
+			comboGuageImage.fillAmount = Mathf.Lerp(0f, 1f, (comboJudgeRestTime / Config.BAITO_DROP_COMBO_TIME_JUDGE_SEC));
 		}
 	}
 
@@ -121,7 +122,7 @@ public class BaitoFeverUI : MonoBehaviour
 		isFeverFlareReady = false;
 		replaceSpecialDropRectTime = 0f;
 
-		feveringRestTime = 10f;
+		feveringRestTime = Config.FEVERING_TIME_SEC;
 		isInited = true;
 	}
 
@@ -134,7 +135,7 @@ public class BaitoFeverUI : MonoBehaviour
 
 		rawImage.texture = universeSprite.texture;
 
-		feveringRestTime = 10f;
+		feveringRestTime = Config.FEVERING_TIME_SEC;
 		isFeverFlareReady = false;
 		replaceSpecialDropRectTime = 0f;
 
@@ -170,11 +171,11 @@ public class BaitoFeverUI : MonoBehaviour
 		{
 			case BaitoSceneMaker.GameStatusEnum.GAMING:
 
-				ComboJudgeRestTime = 1f;
+				ComboJudgeRestTime = Config.BAITO_DROP_COMBO_TIME_JUDGE_SEC;
 
 				//上限座標の範囲が30以上で変化しない用に
-				var tempValue = (FeverJudgeComboCount - 30);
-				FeverFixFillAmount = Mathf.Lerp(0f, 1f, ((comboCount - tempValue) / 30f));
+				var gaugeStartComboCount = (FeverJudgeComboCount - Config.FEVER_START_COMBO_COUNT);
+				FeverFixFillAmount = Mathf.Lerp(0f, 1f, ((comboCount - gaugeStartComboCount) / 30f));
 
 				if (comboCount >= FeverJudgeComboCount)
 				{
@@ -186,7 +187,7 @@ public class BaitoFeverUI : MonoBehaviour
 			case BaitoSceneMaker.GameStatusEnum.GAMING_FEVER:
 
 				//コンボが増えるほどに超過(30)
-				FeverJudgeComboCount = (comboCount + 30);
+				FeverJudgeComboCount = (comboCount + Config.FEVER_START_COMBO_COUNT);
 
 				break;
 
@@ -204,7 +205,7 @@ public class BaitoFeverUI : MonoBehaviour
 		FeverFixFillAmount = 0f;
 
 		//次のフィーバー条件を満たす
-		FeverJudgeComboCount = (currentFeverCount + 30);
+		FeverJudgeComboCount = (currentFeverCount + Config.FEVER_START_COMBO_COUNT);
 	}
 
 	/// <summary>

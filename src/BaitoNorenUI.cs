@@ -13,7 +13,6 @@ public class BaitoNorenUI : MonoBehaviour
     public void OnSetStoreName(string storeName)
     {
         int storeLenght = storeName.Length;
-        int listLenght = storeNameTextList.Length;
 
         for (int i = 0; i < storeLenght; i++)
         {

@@ -1,4 +1,5 @@
 using System.Collections;
+using Brimelin;
 using Brimelin.Base;
 using Brimelin.Controller.Maker;
 using Brimelin.Manager.Data;
@@ -52,8 +53,8 @@ public class SplitDropUI : MonoBehaviour
     void Update()
     {
         if (isMoveEnabled
-            && (BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.CurrentGameStatus == BaitoSceneMaker.GameStatusEnum.GAMING
-            || BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.CurrentGameStatus == BaitoSceneMaker.GameStatusEnum.GAMING_FEVER))
+            && (BaitoSceneMaker.I.CurrentGameStatus == BaitoSceneMaker.GameStatusEnum.GAMING
+            || BaitoSceneMaker.I.CurrentGameStatus == BaitoSceneMaker.GameStatusEnum.GAMING_FEVER))
         {
             MoveUpdate();
         }
@@ -80,7 +81,7 @@ public class SplitDropUI : MonoBehaviour
             );
 
             //パーティクル演出
-            BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.effectMakerUI.baitoPSCtrl.
+            BaitoSceneMaker.I.baitoCanvas.effectMakerUI.baitoPSCtrl.
                 OnInstForwardEffect(rectTf.transform.position);
 
             //当たり処理実行
@@ -88,17 +89,17 @@ public class SplitDropUI : MonoBehaviour
         }
 
         //アニメーションカーブから進捗度更新
-        var progress = BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.effectMakerUI.splitDropMoveCurve.Evaluate(
+        var progress = BaitoSceneMaker.I.baitoCanvas.effectMakerUI.splitDropMoveCurve.Evaluate(
             moveUpdateDeltaTime
         );
-        var scale = BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.effectMakerUI.splitDropScaleCurve.Evaluate(
+        var scale = BaitoSceneMaker.I.baitoCanvas.effectMakerUI.splitDropScaleCurve.Evaluate(
             moveUpdateDeltaTime
         );
 
         //座標更新
         transform.position = Vector3.Lerp(
             startWorldPos,
-            BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.laneUI.
+            BaitoSceneMaker.I.baitoCanvas.laneUI.
                 runCharaParentRTf.transform.position,
             progress
         );
@@ -132,9 +133,9 @@ public class SplitDropUI : MonoBehaviour
         rectTf.pivot = Vector2.right * 0.5f;
 
         //特殊クロスドロップの場合は別の画像セット
-        if (charaKey == (-1).ToString())
+        if (charaKey == Config.SPECIAL_CROSS_CHARA_KEY.ToString())
         {
-            charaImage.sprite = BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.
+            charaImage.sprite = BaitoSceneMaker.I.baitoCanvas.
                 dropMakerUI.specialCrossDropSprite;
         }
         else
@@ -146,22 +147,22 @@ public class SplitDropUI : MonoBehaviour
         yield return new WaitForSeconds(waitTime);
         isMoveEnabled = true;
 
-        if (BaitoSceneMaker.GameStatusEnum.GAMING_FEVER == BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.CurrentGameStatus)
+        if (BaitoSceneMaker.GameStatusEnum.GAMING_FEVER == BaitoSceneMaker.I.CurrentGameStatus)
         {
-            BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_DROP_SPLIT2);
+            SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_DROP_SPLIT2);
         }
         else
         {
-            BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(
+            SoundManager.I.OnPlay(
             SoundManager.SoundEnum.SE_DROP_SPLIT,
             1f,
-            1 + BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.feverUI.FeverFixFillAmount
+            1 + BaitoSceneMaker.I.baitoCanvas.feverUI.FeverFixFillAmount
         );
         }
 
         var rectTF = GetComponent<RectTransform>();
         rectTF.anchoredPosition += Vector2.up * (DataManager.LatestBaitoData.DropRTfSizeDelta / 2);
-        BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.effectMakerUI.baitoPSCtrl.
+        BaitoSceneMaker.I.baitoCanvas.effectMakerUI.baitoPSCtrl.
             OnInstSplitEffect(rectTF.transform.position);
     }
 
@@ -179,7 +180,7 @@ public class SplitDropUI : MonoBehaviour
     /// </summary>
     void HitRunChara()
     {
-        BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.laneUI.OnAddFowardRunCharaByOneDrop();
+        BaitoSceneMaker.I.baitoCanvas.laneUI.OnAddFowardRunCharaByOneDrop();
         OnHide();
     }
 }
