@@ -47,11 +47,11 @@ public class CanvasFitter : MonoBehaviour
         // A canvas exactly 2208 high means the extra space is horizontal. Any other height, taller
         // or shorter, takes the vertical branch, where a shorter canvas gives a negative offset
         // that moves rectangles inward.
-        if (Config.CANVAS_RERATIVE_HEIGHT == 2208)
+        if (Config.CANVAS_RERATIVE_HEIGHT == Config.CANVAS_FIT_HEIGHT)
         {
             // A 1442-wide canvas gives 100: right-fit rectangles move 100 units right, left-fit
             // ones 100 left, scaled ones grow by 1442/1242, and horizontal-fit ones widen by 200.
-            float adjustFitPos = (Config.CANVAS_RERATIVE_WIDTH - 1242) / 2f;
+            float adjustFitPos = (Config.CANVAS_RERATIVE_WIDTH - Config.CANVAS_FIT_WIDTH) / 2f;
             foreach (RectTransform rTf in FitRightRTs)
             {
                 rTf.offsetMin = (rTf.offsetMin + Vector2.right * (adjustFitPos));
@@ -68,7 +68,7 @@ public class CanvasFitter : MonoBehaviour
 
             if (FitHorizontalRTs != null && FitHorizontalRTs.Length > 0)
             {
-                int fitNum = Config.CANVAS_RERATIVE_WIDTH - 1242;
+                int fitNum = Config.CANVAS_RERATIVE_WIDTH - Config.CANVAS_FIT_WIDTH;
                 foreach (RectTransform rTf in FitHorizontalRTs)
                 {
                     rTf.sizeDelta = (rTf.sizeDelta + Vector2.right * (fitNum));
@@ -80,7 +80,7 @@ public class CanvasFitter : MonoBehaviour
             // A 2408-high canvas gives 100: top rectangles move up by 100 minus the header inset
             // and bottom ones down by 100 minus the footer inset, keeping edge content inside the
             // safe area.
-            float adjustFitPos = (Config.CANVAS_RERATIVE_HEIGHT - 2208) / 2f;
+            float adjustFitPos = (Config.CANVAS_RERATIVE_HEIGHT - Config.CANVAS_FIT_HEIGHT) / 2f;
             foreach (RectTransform rTf in FitUpRTs)
             {
                 rTf.offsetMin = (rTf.offsetMin + Vector2.up * (adjustFitPos - safeAreaHeader));
@@ -97,7 +97,7 @@ public class CanvasFitter : MonoBehaviour
 
             if (FitVirticalRTs != null && FitVirticalRTs.Length > 0)
             {
-                int fitNum = Config.CANVAS_RERATIVE_HEIGHT - 2208;
+                int fitNum = Config.CANVAS_RERATIVE_HEIGHT - Config.CANVAS_FIT_HEIGHT;
                 foreach (RectTransform rTf in FitVirticalRTs)
                 {
                     rTf.sizeDelta = (rTf.sizeDelta + Vector2.up * (fitNum));
@@ -120,11 +120,11 @@ public class CanvasFitter : MonoBehaviour
         }
     }
 
-    private void FitScale(bool isFitHorizontal)
+    private void FitScale(bool isFitVertical)
     {
         if (FitScaleRTs != null && FitScaleRTs.Length > 0)
         {
-            float fitNum = isFitHorizontal ? (float)(Config.CANVAS_RERATIVE_HEIGHT) / 2208f : (float)(Config.CANVAS_RERATIVE_WIDTH) / 1242f;
+            float fitNum = isFitVertical ? (float)Config.CANVAS_RERATIVE_HEIGHT / Config.CANVAS_FIT_HEIGHT : (float)Config.CANVAS_RERATIVE_WIDTH / Config.CANVAS_FIT_WIDTH;
             foreach (RectTransform rTf in FitScaleRTs)
             {
                 rTf.localScale = (rTf.localScale * fitNum);

@@ -20,10 +20,10 @@ public class ErrorDialogUI : MonoBehaviour
 
     private void Awake()
     {
-        foreach (var com in GetComponentsInChildren<Image>())
+        foreach (var image in GetComponentsInChildren<Image>())
         {
             // Subtracting alpha times black zeroes only the alpha and keeps each colour's RGB.
-            com.color -= com.color.a * Color.black;
+            image.color -= image.color.a * Color.black;
         }
         TitleText.color -= TitleText.color.a * Color.black;
         DescriptionText.color -= DescriptionText.color.a * Color.black;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Brimelin;
 using Brimelin.Base;
 using Brimelin.Class;
 using Brimelin.Controller.Maker;
@@ -195,7 +196,7 @@ public class GachaCanvas : MonoBehaviour
                     {
                         // お茶の数の更新
                         int otyaCount = DataManager.OnGet<int>(DataManager.SaveKeyEnum.OTYA_COUNT);
-                        DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, otyaCount - 50, true);
+                        DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, otyaCount - Config.GACHA_OTYA_COUNT, true);
                         StartCoroutine(statusHeaderUI.OnGraduallySetOtyaUI(otyaCount));
                     }
                     else
@@ -235,7 +236,7 @@ public class GachaCanvas : MonoBehaviour
             {
                 // お茶の数の更新
                 int otyaCount = DataManager.OnGet<int>(DataManager.SaveKeyEnum.OTYA_COUNT);
-                DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, otyaCount - 50, true);
+                DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, otyaCount - Config.GACHA_OTYA_COUNT, true);
                 StartCoroutine(statusHeaderUI.OnGraduallySetOtyaUI(otyaCount));
             }
             else
@@ -308,7 +309,7 @@ public class GachaCanvas : MonoBehaviour
         else
         {
             gachaButton.transform.GetChild(0).GetChild(0).GetComponent<Image>().enabled = true;
-            gachaButton.transform.GetChild(0).GetComponent<Text>().text = "✖" + 50;
+            gachaButton.transform.GetChild(0).GetComponent<Text>().text = "✖" + Config.GACHA_OTYA_COUNT;
         }
 
         gachaButton.interactable = true;
@@ -366,11 +367,11 @@ public class GachaCanvas : MonoBehaviour
         OnSwitchGrayScale(true);
 
         // お茶を50払ってガチャる
-        int otyaCount2= DataManager.OnGet<int>(DataManager.SaveKeyEnum.OTYA_COUNT);
+        int otyaCount= DataManager.OnGet<int>(DataManager.SaveKeyEnum.OTYA_COUNT);
         SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON);
 
         // お茶が50杯以上ある、または初回ガチャなら
-        if (50 <= otyaCount2 || !DataManager.OnGet<bool>(DataManager.SaveKeyEnum.GACHA_EXCUTED))
+        if (Config.GACHA_OTYA_COUNT <= otyaCount || !DataManager.OnGet<bool>(DataManager.SaveKeyEnum.GACHA_EXCUTED))
         {
             ForceGachLogic();
         }
@@ -381,7 +382,7 @@ public class GachaCanvas : MonoBehaviour
                 transform.GetChild(0),
                 DialogUI.DialogEnum.SELECT,
                 "お茶を不足しています。",
-                "がちゃを回すには\nお茶が" + 50 + "杯必要です。"+"\nお茶購入画面を開きますか？",
+                "がちゃを回すには\nお茶が" + Config.GACHA_OTYA_COUNT + "杯必要です。"+"\nお茶購入画面を開きますか？",
                  "開く",
                 "やめとく",
                 () =>

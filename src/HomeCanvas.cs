@@ -54,7 +54,7 @@ public class HomeCanvas : MonoBehaviour
        
         if (!DataManager.OnGet<bool>(DataManager.SaveKeyEnum.TUTORIAL_LEVEL_UP_TRANSITION)) 
         {
-            BaseSingletonMonoBehaviour<UIManager>.I.OnInitDialogUI(
+            UIManager.I.OnInitDialogUI(
                transform.GetChild(0),
                DialogUI.DialogEnum.SUBMIT,
                "ばいと報酬が付与されます",
@@ -63,13 +63,13 @@ public class HomeCanvas : MonoBehaviour
                "",
                () =>
                {
-                   BaseSingletonMonoBehaviour<UIManager>.I.OnInitLerpParticleSystemObject(
-                       BaseSingletonMonoBehaviour<UIManager>.I.CurrentDialogObject.transform.position,
-                       BaseSingletonMonoBehaviour<UIManager>.I.CurrentStatusHeaderUI.GoldText.transform.position,
+                   UIManager.I.OnInitLerpParticleSystemObject(
+                       UIManager.I.CurrentDialogObject.transform.position,
+                       UIManager.I.CurrentStatusHeaderUI.GoldText.transform.position,
                       () =>
                       {
                           StartCoroutine(statusHeaderUI.OnGraduallySetGoldUI(prevGold));
-                          BaseSingletonMonoBehaviour<UIManager>.I.OnInitTutorialUI (
+                          UIManager.I.OnInitTutorialUI (
                               transform.GetChild(0),
                               () =>
                               {
@@ -85,8 +85,8 @@ public class HomeCanvas : MonoBehaviour
         } 
         else 
         {
-            BaseSingletonMonoBehaviour<UIManager>.I.OnInitDialogUI(
-               BaseSingletonMonoBehaviour<UIManager>.I.CurrentParent,
+            UIManager.I.OnInitDialogUI(
+               UIManager.I.CurrentParent,
                DialogUI.DialogEnum.SELECT,
                "ばいと報酬が付与されます",
                "￥" + prevGold.ToString("#,0") + "\n↓\n￥" + currentGold.ToString("#,0"),
@@ -94,9 +94,9 @@ public class HomeCanvas : MonoBehaviour
                "報酬2倍\n動画を観る",
                () =>
                {
-                   BaseSingletonMonoBehaviour<UIManager>.I.OnInitLerpParticleSystemObject(
-                       BaseSingletonMonoBehaviour<UIManager>.I.CurrentDialogObject.transform.position,
-                       BaseSingletonMonoBehaviour<UIManager>.I.CurrentStatusHeaderUI.GoldText.transform.position,
+                   UIManager.I.OnInitLerpParticleSystemObject(
+                       UIManager.I.CurrentDialogObject.transform.position,
+                       UIManager.I.CurrentStatusHeaderUI.GoldText.transform.position,
                       () =>
                       {
                           StartCoroutine(statusHeaderUI.OnGraduallySetGoldUI(prevGold));
@@ -106,7 +106,7 @@ public class HomeCanvas : MonoBehaviour
                },
                () =>
                {
-                   BaseSingletonMonoBehaviour<ThirdPartyManager>.I.OnPlayAdMobRewardMovie
+                   ThirdPartyManager.I.OnPlayAdMobRewardMovie
                    (
                        () =>
                        {
@@ -114,8 +114,8 @@ public class HomeCanvas : MonoBehaviour
 
                            DataManager.OnSave(DataManager.SaveKeyEnum.GOLD, currentGold, true);
 
-                           BaseSingletonMonoBehaviour<UIManager>.I.OnInitDialogUI(
-                           BaseSingletonMonoBehaviour<UIManager>.I.CurrentParent,
+                           UIManager.I.OnInitDialogUI(
+                           UIManager.I.CurrentParent,
                            DialogUI.DialogEnum.SUBMIT,
                            "2倍のばいと報酬が付与されます",
                            "￥" + prevGold.ToString("#,0") + "\n↓\n￥" + currentGold.ToString("#,0"),
@@ -123,9 +123,9 @@ public class HomeCanvas : MonoBehaviour
                            "",
                            () =>
                            {
-                               BaseSingletonMonoBehaviour<UIManager>.I.OnInitLerpParticleSystemObject(
-                                   BaseSingletonMonoBehaviour<UIManager>.I.CurrentDialogObject.transform.position,
-                                   BaseSingletonMonoBehaviour<UIManager>.I.CurrentStatusHeaderUI.GoldText.transform.position,
+                               UIManager.I.OnInitLerpParticleSystemObject(
+                                   UIManager.I.CurrentDialogObject.transform.position,
+                                   UIManager.I.CurrentStatusHeaderUI.GoldText.transform.position,
                                   () =>
                                   {
                                       StartCoroutine(statusHeaderUI.OnGraduallySetGoldUI(prevGold));
@@ -138,8 +138,8 @@ public class HomeCanvas : MonoBehaviour
                        },
                    () =>
                    {
-                       BaseSingletonMonoBehaviour<UIManager>.I.OnInitDialogUI(
-                           BaseSingletonMonoBehaviour<UIManager>.I.CurrentParent,
+                       UIManager.I.OnInitDialogUI(
+                           UIManager.I.CurrentParent,
                            DialogUI.DialogEnum.SUBMIT,
                            "動画の再生に失敗しました",
                            "通常のバイト報酬が付与されます。" + "\n" + "￥" + prevGold.ToString("#,0") + "\n↓\n￥" + currentGold.ToString("#,0"),
@@ -147,9 +147,9 @@ public class HomeCanvas : MonoBehaviour
                            "",
                            () =>
                            {
-                               BaseSingletonMonoBehaviour<UIManager>.I.OnInitLerpParticleSystemObject(
-                                   BaseSingletonMonoBehaviour<UIManager>.I.CurrentDialogObject.transform.position,
-                                   BaseSingletonMonoBehaviour<UIManager>.I.CurrentStatusHeaderUI.GoldText.transform.position,
+                               UIManager.I.OnInitLerpParticleSystemObject(
+                                   UIManager.I.CurrentDialogObject.transform.position,
+                                   UIManager.I.CurrentStatusHeaderUI.GoldText.transform.position,
                                   () =>
                                   {
                                       StartCoroutine(statusHeaderUI.OnGraduallySetGoldUI(prevGold));
@@ -178,7 +178,7 @@ public class HomeCanvas : MonoBehaviour
         long prevGold = DataManager.OnGet<long>(DataManager.SaveKeyEnum.GOLD);
         DataManager.OnSave (DataManager.SaveKeyEnum.GOLD, prevGold + DataManager.LatestBaitoData.TotalPrice, false);
 
-        BaseSingletonMonoBehaviour<UIManager>.I.OnInitTalkUI(
+        UIManager.I.OnInitTalkUI(
                                      transform.GetChild(0),
                                      TalkUI.TalkEnum.BAITO_FAILURE,
                        () =>
@@ -187,9 +187,9 @@ public class HomeCanvas : MonoBehaviour
                            },
                        () =>
                            {
-                               BaseSingletonMonoBehaviour<UIManager>.I.OnInitLerpParticleSystemObject(
-                                    BaseSingletonMonoBehaviour<UIManager>.I.talkUI.transform.position,
-                                    BaseSingletonMonoBehaviour<UIManager>.I.CurrentStatusHeaderUI.GoldText.transform.position,
+                               UIManager.I.OnInitLerpParticleSystemObject(
+                                    UIManager.I.talkUI.transform.position,
+                                    UIManager.I.CurrentStatusHeaderUI.GoldText.transform.position,
                                     () =>
                                     {
                                         StartCoroutine(statusHeaderUI.OnGraduallySetGoldUI(prevGold));
@@ -206,11 +206,11 @@ public class HomeCanvas : MonoBehaviour
     /// </summary>
     public void OnInitTutorialBaitoTransitionUI()
     {
-        BaseSingletonMonoBehaviour<UIManager>.I.OnInitTutorialUI(
+        UIManager.I.OnInitTutorialUI(
             transform.GetChild(0),
             () =>
             {
-                BaseSingletonMonoBehaviour<SoundManager>.I.OnStopBGM(0.5f);
+                SoundManager.I.OnStopBGM(0.5f);
 
                 GameManager.OnSwitchEvent(GameManager.GameEventEnum.BAITO, SceneLoadManager.SceneLoadEnum.LOADING_SINGLE);
             }
@@ -247,7 +247,7 @@ public class HomeCanvas : MonoBehaviour
 
         if (cityIndex > 1 && storeCount == 0) 
         {
-            BaseSingletonMonoBehaviour<UIManager>.I.OnInitTalkUI(
+            UIManager.I.OnInitTalkUI(
                 transform.GetChild(0), 
                 TalkUI.TalkEnum.NEXT_CITY, 
                 () =>
@@ -263,7 +263,7 @@ public class HomeCanvas : MonoBehaviour
         }
         else if (cityIndex == 47 && storeCount == 10) 
         {
-            BaseSingletonMonoBehaviour<UIManager>.I.OnInitTalkUI(
+            UIManager.I.OnInitTalkUI(
                 transform.GetChild(0),
                 TalkUI.TalkEnum.JAPAN_MAP_CLEARED,
                 () =>
@@ -303,8 +303,8 @@ public class HomeCanvas : MonoBehaviour
                     }
                     else
                     {
-                        BaseSingletonMonoBehaviour<UIManager>.I.OnInitDialogUI(
-                                   BaseSingletonMonoBehaviour<UIManager>.I.CurrentParent,
+                        UIManager.I.OnInitDialogUI(
+                                   UIManager.I.CurrentParent,
                                    DialogUI.DialogEnum.SELECT,
                                    "レビューのお願い",
                                    "高評価のレビューを頂けると" + "\n" + "励みになります！",

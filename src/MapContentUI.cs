@@ -125,7 +125,6 @@ public class MapContentUI : MonoBehaviour
     /// 2点間の角度を取る処理
     /// </summary>
     public float GetAim(Vector2 p1, Vector2 p2) {
-        float dx = p2.x - p1.x;
-        return Mathf.Atan2(p2.y - p1.y, dx) * Mathf.Rad2Deg;
+        return Mathf.Atan2(p2.y - p1.y, p2.x - p1.x) * Mathf.Rad2Deg;
     }
 }

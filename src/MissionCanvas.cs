@@ -68,9 +68,9 @@ public class MissionCanvas : MonoBehaviour
     /// </summary>
     /// <param name="isEnabled">イベントの状態</param>
     public void OnSwitchGrayScale(bool isEnabled) {
-        foreach (Button grayScav_Btn in grayScaleButtonList) {
-            grayScav_Btn.interactable = !isEnabled;
-            grayScav_Btn.image.material = isEnabled ? grayScaleMat : null;
+        foreach (Button grayScaleButton in grayScaleButtonList) {
+            grayScaleButton.interactable = !isEnabled;
+            grayScaleButton.image.material = isEnabled ? grayScaleMat : null;
         }
 
         statusHeaderUI.OnSwitchGrayScale(isEnabled);

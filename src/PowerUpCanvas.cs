@@ -42,7 +42,7 @@ public class PowerUpCanvas : MonoBehaviour
 
     public void OnInitTutorialUI()
     {
-        BaseSingletonMonoBehaviour<UIManager>.I.OnInitTutorialUI(transform.GetChild(0), () =>
+        UIManager.I.OnInitTutorialUI(transform.GetChild(0), () =>
         {
             OnSwitchGrayScale(false);
         });
@@ -99,17 +99,17 @@ public class PowerUpCanvas : MonoBehaviour
                     }
                     anim.Play("ClickLevelUp");
 
-                    BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON, 1.0f, -1);
+                    SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON, 1.0f, -1);
 
                     //キャラレベルセーブ
                     DataManager.OnSave(DataManager.SaveInitialKeyEnum.CHARA_LEVEL, charaKey, ++charaLevel, false);
                     DataManager.OnSave(DataManager.SaveKeyEnum.GOLD, gold - charaPrice, true);//ゴールドセーブ
-                    StartCoroutine(BaseSingletonMonoBehaviour<PowerUpSceneMaker>.I.powerUpCanvas.statusHeaderUI.OnGraduallySetGoldUI(gold));
+                    StartCoroutine(PowerUpSceneMaker.I.powerUpCanvas.statusHeaderUI.OnGraduallySetGoldUI(gold));
 
-                    BaseSingletonMonoBehaviour<UIManager>.I.OnInitLerpParticleSystemObject(
-                        BaseSingletonMonoBehaviour<UIManager>.I.CurrentStatusHeaderUI.GoldText.transform.position, charaObj.transform.position, () =>
+                    UIManager.I.OnInitLerpParticleSystemObject(
+                        UIManager.I.CurrentStatusHeaderUI.GoldText.transform.position, charaObj.transform.position, () =>
                             {
-                                BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_LEVEL_UP_BUTTON, 1.0f, -1);
+                                SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_LEVEL_UP_BUTTON, 1.0f, -1);
                                 if (anim.IsPlaying("ClickLevelUp"))
                                 {
                                     anim.Stop("ClickLevelUp");
@@ -119,7 +119,7 @@ public class PowerUpCanvas : MonoBehaviour
 
                                 if (!DataManager.OnGet<bool>(DataManager.SaveKeyEnum.TUTORIAL_LEVEL_UPED))
                                 {
-                                    BaseSingletonMonoBehaviour<UIManager>.I.tutorialUI.OnAdvanceTutorialEvent();
+                                    UIManager.I.tutorialUI.OnAdvanceTutorialEvent();
                                 }
                             });
                 });

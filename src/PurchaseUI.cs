@@ -4,6 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;
 using System;
+using Brimelin;
 using Brimelin.Base;
 using Brimelin.Utility;
 using Brimelin.Class;
@@ -148,24 +149,24 @@ public class PurchaseUI : MonoBehaviour
         //現在おちゃの数
         int currenOtyaCount = DataManager.OnGet<int>(DataManager.SaveKeyEnum.OTYA_COUNT);
         //おちゃ保存
-        DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, currenOtyaCount + 3, true);
+        DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, currenOtyaCount + Config.REWARD_MOVIE_OTYA_COUNT, true);
 
         //ダイアログ表示
-        BaseSingletonMonoBehaviour<UIManager>.I.OnInitDialogUI(BaseSingletonMonoBehaviour<UIManager>.I.CurrentParent, DialogUI.DialogEnum.SUBMIT, "ご視聴ありがとうございます！", "お茶が" + 3 + "杯\n追加されます。", "わかった", "", () =>
+        UIManager.I.OnInitDialogUI(UIManager.I.CurrentParent, DialogUI.DialogEnum.SUBMIT, "ご視聴ありがとうございます！", "お茶が" + Config.REWARD_MOVIE_OTYA_COUNT + "杯\n追加されます。", "わかった", "", () =>
         {
             //スロット画面なら現在のおちゃの数をセット
             if (GameManager.CurrentGameEvent == GameManager.GameEventEnum.BAITO)
             {
                 //現在のおちゃをセット
-                BaseSingletonMonoBehaviour<UIManager>.I.OnGraduallySetOtyaUIByCurrentGameEvent(currenOtyaCount);
+                UIManager.I.OnGraduallySetOtyaUIByCurrentGameEvent(currenOtyaCount);
             }
             //その他の画面ならPSで数値アニメーションを組み込んで現在のおちゃをセット
             else
             {
                 //パーティクルシステムを開始
-                BaseSingletonMonoBehaviour<UIManager>.I.OnInitLerpParticleSystemObject(BaseSingletonMonoBehaviour<UIManager>.I.CurrentDialogObject.transform.position, BaseSingletonMonoBehaviour<UIManager>.I.CurrentStatusHeaderUI.OtyaText.transform.position, () =>
+                UIManager.I.OnInitLerpParticleSystemObject(UIManager.I.CurrentDialogObject.transform.position, UIManager.I.CurrentStatusHeaderUI.OtyaText.transform.position, () =>
                 {
-                    BaseSingletonMonoBehaviour<UIManager>.I.OnGraduallySetOtyaUIByCurrentGameEvent(currenOtyaCount);
+                    UIManager.I.OnGraduallySetOtyaUIByCurrentGameEvent(currenOtyaCount);
                 });
             }
 
@@ -180,7 +181,7 @@ public class PurchaseUI : MonoBehaviour
     public void OnRewardMovieFailure()
     {
         //ダイアログ表示
-        BaseSingletonMonoBehaviour<UIManager>.I.OnInitDialogUI(transform.parent, DialogUI.DialogEnum.SUBMIT, "広告の再生に失敗しました。", "しばらく待ってから\n再チャレンジしてください。", "わかった", "");
+        UIManager.I.OnInitDialogUI(transform.parent, DialogUI.DialogEnum.SUBMIT, "広告の再生に失敗しました。", "しばらく待ってから\n再チャレンジしてください。", "わかった", "");
     }
 
     /// <summary>
@@ -240,7 +241,7 @@ public class PurchaseUI : MonoBehaviour
         Text priceText = clickButton.transform.GetChild(0).GetComponent<Text>();
 
         //リワードボタンのテキスト
-        rewardText.text = "✖ " + 3;
+        rewardText.text = "✖ " + Config.REWARD_MOVIE_OTYA_COUNT;
         //名前
         priceText.text = "視聴する";
 
@@ -265,23 +266,23 @@ public class PurchaseUI : MonoBehaviour
             clickButton.onClick.AddListener(() =>
             {
                 //クリック音
-                BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON);
+                SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON);
                 //ボタンアニメの再生
                 BaseNodeObj.GetComponent<Animation>().Play("ClickBuyButton");
                 //グレースケールの切り替え
                 OnSwitchGrayScale(true);
                 // 広告再生
-                BaseSingletonMonoBehaviour<ThirdPartyManager>.I.OnPlayAdMobRewardMovie(() =>
+                ThirdPartyManager.I.OnPlayAdMobRewardMovie(() =>
                 {
                     //ストア画面内なら報酬動画再生
-                    if (BaseSingletonMonoBehaviour<UIManager>.I.purchaseUIObject != null)
+                    if (UIManager.I.purchaseUIObject != null)
                     {
                         OnRewardMovieComplete();
                     }
                 }, () =>
                 {
                     //ストア画面内なら動画読み込みエラー
-                    if (BaseSingletonMonoBehaviour<UIManager>.I.purchaseUIObject != null)
+                    if (UIManager.I.purchaseUIObject != null)
                     {
                         OnRewardMovieFailure();
                     }
@@ -299,8 +300,8 @@ public class PurchaseUI : MonoBehaviour
             long unableMovieTime = enableMovieTime - DateTime.Now.Ticks;
             //説明
             // 分秒に
-            float minuteFloat = Mathf.Ceil(Mathf.Abs((float)unableMovieTime) / 10000000f);
-            descriptionText.text = "次回 " + (minuteFloat - minuteFloat % 60) / 60 + " 分 " + ((minuteFloat % 60).ToString("00")) + " 秒後";
+            float restSec = Mathf.Ceil(Mathf.Abs((float)unableMovieTime) / Config.TIME_DEVISION_SEC);
+            descriptionText.text = "次回 " + (restSec - restSec % 60) / 60 + " 分 " + ((restSec % 60).ToString("00")) + " 秒後";
             //クリックボタン解放
             clickButton.interactable = false;
             //グレースケールマテリアルに
@@ -319,7 +320,7 @@ public class PurchaseUI : MonoBehaviour
     public void OnClickClose()
     {
         //クリック音
-        BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_CLOSE_BUTTON);
+        SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_CLOSE_BUTTON);
         //UIOUT
         uiAnim.Play("UIOut");
     }

@@ -210,7 +210,7 @@ public class SelectCityScrollViewUI : ScrollRect
                 }
 
                 //クリック音
-                BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON);
+                SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON);
 
                 //ストア画面に移動
                 selectStoreUI.OnInitStoreList(cityIndex);

@@ -243,14 +243,14 @@ public class SelectStoreScrollViewUI : ScrollRect
 
     #region Pricate Function
 
-    private float GetFixPosXByStoreIndex(int cityIndex)
+    private float GetFixPosXByStoreIndex(int storeIndex)
     {
-        return defPosX - (betweenStorePosXSpan * (cityIndex - 1));
+        return defPosX - (betweenStorePosXSpan * (storeIndex - 1));
     }
 
-    private Vector2 GetFixPosByStoreIndex(int cityIndex)
+    private Vector2 GetFixPosByStoreIndex(int storeIndex)
     {
-        return new Vector2(GetFixPosXByStoreIndex(cityIndex), content.anchoredPosition.y);
+        return new Vector2(GetFixPosXByStoreIndex(storeIndex), content.anchoredPosition.y);
     }
 
     #endregion

@@ -1,3 +1,4 @@
+using Brimelin;
 using Brimelin.Base;
 using Brimelin.Class;
 using Brimelin.Controller.Maker;
@@ -82,7 +83,7 @@ public class SelectStoreUI : MonoBehaviour
         }
 
         //キャンバスをグレースケールに変更
-        BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.OnSwitchGrayScale(true);
+        HomeSceneMaker.I.homeCanvas.OnSwitchGrayScale(true);
 
         //現在の街インデックス保存
         currentCityIndex = cityIndex;
@@ -103,7 +104,7 @@ public class SelectStoreUI : MonoBehaviour
         //チュートリアル表示
         if (!DataManager.OnGet<bool>(DataManager.SaveKeyEnum.TUTORIAL_MAP_SELECT_ENDED))
         {
-            BaseSingletonMonoBehaviour<UIManager>.I.tutorialUI.OnAdvanceTutorialEvent();
+            UIManager.I.tutorialUI.OnAdvanceTutorialEvent();
         }
     }
 
@@ -141,7 +142,7 @@ public class SelectStoreUI : MonoBehaviour
         selectStoreScrollViewUI.gameObject.SetActive(false);
         playButton.interactable = false;
         playButton.gameObject.SetActive(false);
-        BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.OnSwitchGrayScale(false);
+        HomeSceneMaker.I.homeCanvas.OnSwitchGrayScale(false);
     }
 
     /// <summary>
@@ -172,7 +173,7 @@ public class SelectStoreUI : MonoBehaviour
     public void OnClickBaitoStart()
     {
         //効果音
-        BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_OPEN_BUTTON);
+        SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_OPEN_BUTTON);
 
         //アニメーション
         uiAnim.Play("ClickPlayButton");
@@ -191,7 +192,7 @@ public class SelectStoreUI : MonoBehaviour
             );
 
             //スタミナ更新
-            StartCoroutine(BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.statusHeaderUI.OnGraduallySetStaminaUI(
+            StartCoroutine(HomeSceneMaker.I.homeCanvas.statusHeaderUI.OnGraduallySetStaminaUI(
                 staminaNow
             ));
 
@@ -201,7 +202,7 @@ public class SelectStoreUI : MonoBehaviour
             //チュートリアル管理
             if (!DataManager.OnGet<bool>(DataManager.SaveKeyEnum.TUTORIAL_MAP_SELECT_ENDED))
             {
-                BaseSingletonMonoBehaviour<UIManager>.I.tutorialUI.OnAdvanceTutorialEvent();
+                UIManager.I.tutorialUI.OnAdvanceTutorialEvent();
                 return;
             }
 
@@ -209,13 +210,13 @@ public class SelectStoreUI : MonoBehaviour
             playButton.interactable = false;
 
             //Lerpパーティクル
-            var status = BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.statusHeaderUI;
-            BaseSingletonMonoBehaviour<UIManager>.I.OnInitLerpParticleSystemObject(
+            var status = HomeSceneMaker.I.homeCanvas.statusHeaderUI;
+            UIManager.I.OnInitLerpParticleSystemObject(
                 status.BarImage.transform.position,
                 playButton.transform.position,
             () =>
             {
-                BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_LEVEL_UP_BUTTON);
+                SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_LEVEL_UP_BUTTON);
                 GameManager.OnSwitchEvent(GameManager.GameEventEnum.BAITO, Brimelin.Manager.SceneLoad.SceneLoadManager.SceneLoadEnum.LOADING_SINGLE);
             });
         }
@@ -225,14 +226,14 @@ public class SelectStoreUI : MonoBehaviour
             int otyaCount = DataManager.OnGet<int>(DataManager.SaveKeyEnum.OTYA_COUNT);
 
             //アイテムを所持しているか
-            if (otyaCount >= 25)
+            if (otyaCount >= Config.STAMINA_CURE_MAX_OTYA_COUNT)
             {
                 //ダイアログを表示
-                BaseSingletonMonoBehaviour<UIManager>.I.OnInitDialogUI(
-                    BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.transform.GetChild(0),
+                UIManager.I.OnInitDialogUI(
+                    HomeSceneMaker.I.homeCanvas.transform.GetChild(0),
                     DialogUI.DialogEnum.SELECT,
                     "しゅたみなが不足しています",
-                    "お茶を" + 25 + "杯使用して\nしゅたみなを全回復\nさせることができます。",
+                    "お茶を" + Config.STAMINA_CURE_MAX_OTYA_COUNT + "杯使用して\nしゅたみなを全回復\nさせることができます。",
                     "回復すりゅ",
                     "とじりゅ",
                     () =>
@@ -244,21 +245,21 @@ public class SelectStoreUI : MonoBehaviour
                         );
                         DataManager.OnSave(
                             DataManager.SaveKeyEnum.OTYA_COUNT,
-                            otyaCount - 25
+                            otyaCount - Config.STAMINA_CURE_MAX_OTYA_COUNT
                         );
 
                         //Lerpパーティクル
-                        var instance = BaseSingletonMonoBehaviour<UIManager>.I;
+                        var instance = UIManager.I;
                         instance.OnInitLerpParticleSystemObject(
                             instance.CurrentStatusHeaderUI.OtyaText.transform.position,
                             instance.CurrentStatusHeaderUI.BarImage.transform.position,
                         () =>
                         {
                             //お茶、しゅたみなUIを更新
-                            StartCoroutine(BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.statusHeaderUI.OnGraduallySetOtyaUI(
+                            StartCoroutine(HomeSceneMaker.I.homeCanvas.statusHeaderUI.OnGraduallySetOtyaUI(
                                 otyaCount
                             ));
-                            StartCoroutine(BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.statusHeaderUI.OnGraduallySetStaminaUI(
+                            StartCoroutine(HomeSceneMaker.I.homeCanvas.statusHeaderUI.OnGraduallySetStaminaUI(
                                 staminaNow
                             ));
                         });
@@ -268,11 +269,11 @@ public class SelectStoreUI : MonoBehaviour
             else
             {
                 //ダイアログを表示
-                BaseSingletonMonoBehaviour<UIManager>.I.OnInitDialogUI(
-                    BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.transform.GetChild(0),
+                UIManager.I.OnInitDialogUI(
+                    HomeSceneMaker.I.homeCanvas.transform.GetChild(0),
                     DialogUI.DialogEnum.SELECT,
                     "しゅたみなが不足しています",
-                    "お茶" + 25 + "杯でしゅたみなを\n" + "全回復することができます。\n" + "お茶購入画面を開きますか？",
+                    "お茶" + Config.STAMINA_CURE_MAX_OTYA_COUNT + "杯でしゅたみなを\n" + "全回復することができます。\n" + "お茶購入画面を開きますか？",
                     "開く",
                     "とじりゅ",
                     () =>
@@ -281,15 +282,15 @@ public class SelectStoreUI : MonoBehaviour
                         OnHide();
 
                         //キャンバスをグレースケールに変更
-                        BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.OnSwitchGrayScale(true);
+                        HomeSceneMaker.I.homeCanvas.OnSwitchGrayScale(true);
 
                         //購入画面を表示
-                        BaseSingletonMonoBehaviour<UIManager>.I.OnInitPurchaseUI(
-                            BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.transform.GetChild(0),
+                        UIManager.I.OnInitPurchaseUI(
+                            HomeSceneMaker.I.homeCanvas.transform.GetChild(0),
                             () =>
                             {
                                 //キャンバスをグレースケールにしない
-                                BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.OnSwitchGrayScale(false);
+                                HomeSceneMaker.I.homeCanvas.OnSwitchGrayScale(false);
                             }
                         );
                     }

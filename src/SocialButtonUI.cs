@@ -64,7 +64,7 @@ public class SocialButtonUI : MonoBehaviour
         button.onClick.AddListener(() =>
         {
             //音を鳴らす
-            BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON);
+            SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON);
 
             //必ず実行するデリゲート
             if (_beforeFunc != null)
@@ -72,7 +72,7 @@ public class SocialButtonUI : MonoBehaviour
             _beforeFunc = null;
 
             //Google広告実行ブロック状態
-            BaseSingletonMonoBehaviour<SyncManager>.I.IsBlockAdByRevivalToAdClosed = true;
+            SyncManager.I.IsBlockAdByRevivalToAdClosed = true;
 
             //ポストタイプごとに処理
             switch (PostType)
@@ -321,9 +321,9 @@ public class SocialButtonUI : MonoBehaviour
     {
         get
         {
-            var path = DataManager.OnGet<int>(DataManager.SaveKeyEnum.SCREEN_SHOT_COUNT) + ".png";
+            var fileName = DataManager.OnGet<int>(DataManager.SaveKeyEnum.SCREEN_SHOT_COUNT) + ".png";
             return SystemUtility.IsEditor ? "/Users/devuser/Downloads/Gomi/images/"
-                    + path : Application.persistentDataPath + "/images/" + path;
+                    + fileName : Application.persistentDataPath + "/images/" + fileName;
         }
     }
 

@@ -1,3 +1,4 @@
+using Brimelin;
 using Brimelin.Base;
 using Brimelin.Controller.Maker;
 using Brimelin.Manager.Data;
@@ -211,7 +212,7 @@ public class StatusHeaderUI : MonoBehaviour
         int staminaMax = DataManager.OnGet<int>(DataManager.SaveKeyEnum.STAMINA_MAX);
 
         // local variable
-        float deltaTime = 0;
+        float elapsedTime = 0;
         int thisProcessNumber = graduallySetStaminaCallCount;
         float graduallyTime = GetGraduallyTimeByValue(Mathf.Abs(staminaNow - prevStamina));
 
@@ -223,7 +224,7 @@ public class StatusHeaderUI : MonoBehaviour
         }
 
         // wait
-        while (deltaTime <= graduallyTime)
+        while (elapsedTime <= graduallyTime)
         {
             // ui check null for other scene on crash
             if (OtyaText == null) yield break;
@@ -231,10 +232,10 @@ public class StatusHeaderUI : MonoBehaviour
             // 別のコールに上書きされてたらreturn
             if (thisProcessNumber < graduallySetStaminaCallCount) yield break;
 
-            deltaTime += Time.deltaTime;
+            elapsedTime += Time.deltaTime;
 
             // finish check
-            if (deltaTime >= graduallyTime)
+            if (elapsedTime >= graduallyTime)
             {
                 // 端数最終調整
                 StanimaText.text = $"{staminaNow}/{staminaMax}";
@@ -244,7 +245,7 @@ public class StatusHeaderUI : MonoBehaviour
             }
 
             // 更新
-            int value = (int)Mathf.Lerp(prevStamina, staminaNow, deltaTime / graduallyTime);
+            int value = (int)Mathf.Lerp(prevStamina, staminaNow, elapsedTime / graduallyTime);
             StanimaText.text = $"{value}/{staminaMax}";
             BarImage.fillAmount = value / (float)staminaMax;
 
@@ -269,7 +270,7 @@ public class StatusHeaderUI : MonoBehaviour
         int otyaCountNow = DataManager.OnGet<int>(DataManager.SaveKeyEnum.OTYA_COUNT);
 
         // local variable
-        float deltaTime = 0;
+        float elapsedTime = 0;
         int thisProcessNumber = graduallySetOtyaCallCount;
         float graduallyTime = GetGraduallyTimeByValue(Mathf.Abs(otyaCountNow - prevOtyaCount));
 
@@ -284,7 +285,7 @@ public class StatusHeaderUI : MonoBehaviour
         }
 
         // while
-        while (deltaTime <= graduallyTime)
+        while (elapsedTime <= graduallyTime)
         {
             // ui check null for other scene on crash
             if (OtyaText == null) yield break;
@@ -292,10 +293,10 @@ public class StatusHeaderUI : MonoBehaviour
             // 別のコールに上書きされてたらreturn
             if (thisProcessNumber < graduallySetOtyaCallCount) yield break;
 
-            deltaTime += Time.deltaTime;
+            elapsedTime += Time.deltaTime;
 
             // finish check
-            if (deltaTime >= graduallyTime)
+            if (elapsedTime >= graduallyTime)
             {
                 // 端数最終調整
                 OtyaText.text = otyaCountNow.ToString("#,0");
@@ -304,7 +305,7 @@ public class StatusHeaderUI : MonoBehaviour
             }
 
             // 更新
-            int value = (int)Mathf.Lerp(prevOtyaCount, otyaCountNow, deltaTime / graduallyTime);
+            int value = (int)Mathf.Lerp(prevOtyaCount, otyaCountNow, elapsedTime / graduallyTime);
             OtyaText.text = value.ToString("#,0");
 
             yield return null;
@@ -328,7 +329,7 @@ public class StatusHeaderUI : MonoBehaviour
         long goldNow = DataManager.OnGet<long>(DataManager.SaveKeyEnum.GOLD);
 
         // local variable
-        float deltaTime = 0;
+        float elapsedTime = 0;
         int thisProcessNumber = graduallySetGoldCallCount;
 
         float graduallyTime = GetGraduallyTimeByValue(Mathf.Abs(goldNow - prevGoldCount));
@@ -344,7 +345,7 @@ public class StatusHeaderUI : MonoBehaviour
         }
 
         // while
-        while (deltaTime <= graduallyTime)
+        while (elapsedTime <= graduallyTime)
         {
             // ui check null for other scene on crash
             if (GoldText == null) yield break;
@@ -352,10 +353,10 @@ public class StatusHeaderUI : MonoBehaviour
             // 別のコールに上書きされてたらreturn
             if (thisProcessNumber < graduallySetGoldCallCount) yield break;
 
-            deltaTime += Time.deltaTime;
+            elapsedTime += Time.deltaTime;
 
             // finish check
-            if (deltaTime >= graduallyTime)
+            if (elapsedTime >= graduallyTime)
             {
                 // 端数最終調整
                 GoldText.text = goldNow.ToString("#,0");
@@ -364,7 +365,7 @@ public class StatusHeaderUI : MonoBehaviour
             }
 
             // 更新
-            long value = (long)Mathf.Lerp(prevGoldCount, goldNow, deltaTime / graduallyTime);
+            long value = (long)Mathf.Lerp(prevGoldCount, goldNow, elapsedTime / graduallyTime);
             GoldText.text = value.ToString("#,0");
 
             yield return null;
@@ -554,10 +555,10 @@ public class StatusHeaderUI : MonoBehaviour
         }
         else
         {
-            int nextMin = 3 * (staminaMax - staminaNow);
+            int nextMin = Config.STAMINA_CURE_ONE_TIME_MINUTE * (staminaMax - staminaNow);
             string message = $"{((nextMin - (nextMin % 60)) / 60)}時間{(nextMin % 60).ToString("D2")}分";
             int otyaCount = DataManager.OnGet<int>(DataManager.SaveKeyEnum.OTYA_COUNT);
-            if (otyaCount >= 25)
+            if (otyaCount >= Config.STAMINA_CURE_MAX_OTYA_COUNT)
             {
                 UIManager.I.OnInitDialogUI(
                     CurrentParent,
@@ -570,7 +571,7 @@ public class StatusHeaderUI : MonoBehaviour
                     () =>
                     {
                         // お茶を消費してスタミナを最大に
-                        DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, otyaCount - 25, isSaveHard: false);
+                        DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, otyaCount - Config.STAMINA_CURE_MAX_OTYA_COUNT, isSaveHard: false);
                         DataManager.OnSave(DataManager.SaveKeyEnum.STAMINA, staminaMax, isSaveHard: true);
 
                         // お茶が減るエフェクト

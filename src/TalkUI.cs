@@ -287,20 +287,20 @@ public class TalkUI : MonoBehaviour
     /// <returns></returns>
     private RectTransform GetRTfByFitTraget(string fitTarget)
     {
-        RectTransform rf = null;
+        RectTransform fitRtf = null;
 
         switch (fitTarget)
         {
             case "homeGoldContent":
-                rf = HomeSceneMaker.I.homeCanvas.statusHeaderUI.transform.GetChild(2).GetComponent<RectTransform>();
+                fitRtf = HomeSceneMaker.I.homeCanvas.statusHeaderUI.transform.GetChild(2).GetComponent<RectTransform>();
                 break;
 
             case "homeLevelUpButton":
-                rf = HomeSceneMaker.I.homeCanvas.levelUpButtonRTf;
+                fitRtf = HomeSceneMaker.I.homeCanvas.levelUpButtonRTf;
                 break; 
         }
 
-        return rf;
+        return fitRtf;
     }
 
     /// <summary>

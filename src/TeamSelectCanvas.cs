@@ -110,7 +110,7 @@ public class TeamSelectCanvas : MonoBehaviour
             charaNodeObj.GetComponent<Button>().enabled = false;
             charaNodeObj.GetComponent<Button>().onClick.AddListener(() =>
              {
-                 BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON, 1.0f, -1);
+                 SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON, 1.0f, -1);
                  SelectTeamCharaNode(charaNode);
              });
             yield return null;
@@ -200,7 +200,7 @@ public class TeamSelectCanvas : MonoBehaviour
         }
         if (isOrganizationing)
         {
-            BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON, 1.0f, -1);
+            SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON, 1.0f, -1);
             selectCharaNodeList = new List<CharaNodeClass>();
             for (int i = 0; i < teamCharaTfList.Length; i++)
             {
@@ -210,7 +210,7 @@ public class TeamSelectCanvas : MonoBehaviour
         }
         else
         {
-            BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_CLOSE_BUTTON, 1.0f, -1);
+            SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_CLOSE_BUTTON, 1.0f, -1);
             InitTeamtUI();
         }
     }

@@ -102,7 +102,7 @@ public class TitleCanvas : MonoBehaviour
 
     public void OnInstErrorDialog()
     {
-        BaseSingletonMonoBehaviour<UIManager>.I.OnInitDialogUI(transform.GetChild(0),
+        UIManager.I.OnInitDialogUI(transform.GetChild(0),
         DialogUI.DialogEnum.SUBMIT,
         "通信に失敗しました",
         "通信状況を\n確認してください。",
@@ -129,7 +129,7 @@ public class TitleCanvas : MonoBehaviour
                     //TAPタイム
                     if (Time.realtimeSinceStartup - tapRealTime <= 0.3f)
                     {
-                        BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON, 1.0f, -1);
+                        SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON, 1.0f, -1);
                         OnSwitchScreenTapEnabled(false);
                         GameManager.OnSwitchEvent(GameManager.GameEventEnum.HOME, SceneLoadManager.SceneLoadEnum.LOADING_SINGLE);
                     }
@@ -168,7 +168,7 @@ public class TitleCanvas : MonoBehaviour
     ///</summary>
     private void AnimTitleCollideEvent()
     {
-        BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_DROP_SPLIT2, 1.0f, -1);
+        SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_DROP_SPLIT2, 1.0f, -1);
     }
 
     ///<summary>
@@ -176,7 +176,7 @@ public class TitleCanvas : MonoBehaviour
     ///</summary>
     private void AnimFallingStartEvent()
     {//落ちる時の音開始
-        BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_CHARA_FALLING, 1.0f, -1);
+        SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_CHARA_FALLING, 1.0f, -1);
     }
 
     ///<summary>
@@ -185,8 +185,8 @@ public class TitleCanvas : MonoBehaviour
     private void AnimFallingCmpEvent()
     {
         //音止める
-        BaseSingletonMonoBehaviour<SoundManager>.I.OnStopSE(SoundManager.SoundEnum.SE_CHARA_FALLING, 0);
-        BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_DROP_SPLIT, 0.0f, -1);
+        SoundManager.I.OnStopSE(SoundManager.SoundEnum.SE_CHARA_FALLING, 0);
+        SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_DROP_SPLIT, 0.0f, -1);
     }
 
     ///<summary>
@@ -203,7 +203,7 @@ public class TitleCanvas : MonoBehaviour
     private void AnimCautionOutCmpEvent()
     {
         uiAnim.Play("TitleIn");
-        BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.BGM_TITLE, 0.25f, -1);
+        SoundManager.I.OnPlay(SoundManager.SoundEnum.BGM_TITLE, 0.25f, -1);
     }
     #endregion
 }

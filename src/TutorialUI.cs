@@ -146,7 +146,7 @@ public class TutorialUI : MonoBehaviour
 
         OnAdvanceTutorialEvent();
 
-        BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_CHARA_FALLING, 1);
+        SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_CHARA_FALLING, 1);
         yield break;
     }
 
@@ -258,23 +258,23 @@ public class TutorialUI : MonoBehaviour
         switch (fitTarget)
         {
             case "mapSelectCityButton":
-                fitRtf = BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.selectCityNodeRTf;
-                BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.selectCityScrollViewUI.IsTouchEnabled = true;
+                fitRtf = HomeSceneMaker.I.homeCanvas.selectCityNodeRTf;
+                HomeSceneMaker.I.homeCanvas.selectCityScrollViewUI.IsTouchEnabled = true;
                 break;
             case "mapSelectPlayButton":
-                fitRtf = BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.playButtonRTf;
+                fitRtf = HomeSceneMaker.I.homeCanvas.playButtonRTf;
                 break;
             case "baitoExplainHeaderBkg":
-                fitRtf = BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.laneFieldRTf;
+                fitRtf = BaitoSceneMaker.I.baitoCanvas.laneFieldRTf;
                 break;
             case "baitoExplainPriceBoard":
-                fitRtf = BaseSingletonMonoBehaviour<BaitoSceneMaker>.I.baitoCanvas.targetPriceBoardRtf;
+                fitRtf = BaitoSceneMaker.I.baitoCanvas.targetPriceBoardRtf;
                 break;
             case "homeLevelUpButton":
-                fitRtf = BaseSingletonMonoBehaviour<HomeSceneMaker>.I.homeCanvas.levelUpButtonRTf;
+                fitRtf = HomeSceneMaker.I.homeCanvas.levelUpButtonRTf;
                 break;
             case "levelUpButton":
-                fitRtf = BaseSingletonMonoBehaviour<PowerUpSceneMaker>.I.powerUpCanvas.holdingCharaBaseNode.GetComponent<RectTransform>();
+                fitRtf = PowerUpSceneMaker.I.powerUpCanvas.holdingCharaBaseNode.GetComponent<RectTransform>();
                 break;
 
         }
@@ -299,7 +299,7 @@ public class TutorialUI : MonoBehaviour
 
     public void OnClickScreen()
     {
-        BaseSingletonMonoBehaviour<SoundManager>.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON, 1);
+        SoundManager.I.OnPlay(SoundManager.SoundEnum.SE_SELECT_BUTTON, 1);
 
         // Disabled before advancing so a quick second tap cannot skip an event; the next event
         // turns it back on only if its raycastTarget is "screen".
