@@ -5,6 +5,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Brimelin;
 using Brimelin.Class;
 using Brimelin.Controller.Maker;
 using Brimelin.Manager.Data;
@@ -73,7 +74,7 @@ namespace Tests
 
     public class StoreChoiceRuleTests
     {
-        private const string Play = Tests.Play.Home + "selectCityScrollViewUI/";
+        private const string Map = Home + "selectCityScrollViewUI/";
 
         [Fact]
         public void Job04_ShortOfStaminaTeaRefillsItOrTheShopIsOffered()
@@ -84,7 +85,7 @@ namespace Tests
                 DataManager.OnSave(DataManager.SaveKeyEnum.STAMINA, 2);
                 DataManager.OnSave(DataManager.SaveKeyEnum.OTYA_COUNT, 25);
             });
-            game.Click(Play + "content/0");
+            game.Click(Map + "content/0");
             game.Wait(1f);
 
             game.Call("SelectStoreUI", "OnClickBaitoStart");
@@ -203,9 +204,9 @@ namespace Tests
             Assert.Equal(30, DataManager.LatestBaitoData.ComboMaxCount);
 
             game.Wait(3f);
-            int special = Drops.DropVLine.SelectMany(line => line).Count(d => d.CharaKey == -1);
+            int special = Drops.DropVLine.SelectMany(line => line).Count(d => d.CharaKey == Config.SPECIAL_CROSS_CHARA_KEY);
             Assert.InRange(special, 1, 15);
-            Assert.All(Drops.DropVLine.SelectMany(line => line).Where(d => d.CharaKey == -1), d => Assert.Equal("SpecialCrossDrop", d.tag));
+            Assert.All(Drops.DropVLine.SelectMany(line => line).Where(d => d.CharaKey == Config.SPECIAL_CROSS_CHARA_KEY), d => Assert.Equal("SpecialCrossDrop", d.tag));
             game.Wait(8f);
             Assert.Equal(GameStatus.GAMING, Status);
         }
@@ -218,7 +219,7 @@ namespace Tests
             Assert.True(drop.OnReplaceToSpecialCrossDrop());
             int power = Drops.DropVLine.SelectMany((line, col) => line.Select((d, row) => (d, col, row)))
                 .Where(x => (x.col == 3 || x.row == 4) && x.d != drop)
-                .Sum(x => x.d.CharaKey == -1 ? 0 : DataManager.CharaDic[x.d.CharaKey.ToString()].CurrentPower);
+                .Sum(x => x.d.CharaKey == Config.SPECIAL_CROSS_CHARA_KEY ? 0 : DataManager.CharaDic[x.d.CharaKey.ToString()].CurrentPower);
             var price = BaitoSceneMaker.I.baitoCanvas.baitoTargetPriceUI;
             long before = price.decreatedTragetPrice;
 

@@ -69,9 +69,9 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value) return;
-            bool before = activeInHierarchy;
+            bool wasActive = activeInHierarchy;
             m_ActiveSelf = value;
-            World.OnActiveChanged(this, before);
+            World.OnActiveChanged(this, wasActive);
         }
 
         public T GetComponent<T>()

@@ -329,14 +329,14 @@ namespace UnityEngine
             SendMessage(c, "OnDisable");
         }
 
-        internal static void OnActiveChanged(GameObject go, bool before)
+        internal static void OnActiveChanged(GameObject go, bool wasActive)
         {
-            if (!InWorld(go) || go.activeInHierarchy == before) return;
+            if (!InWorld(go) || go.activeInHierarchy == wasActive) return;
             foreach (GameObject g in Subtree(go).ToList())
             {
                 foreach (Component c in g.components.ToList())
                 {
-                    if (before) Deactivate(c);
+                    if (wasActive) Deactivate(c);
                     else if (g.activeInHierarchy) Activate(c);
                 }
             }
@@ -394,7 +394,7 @@ namespace UnityEngine
         internal static void Reparent(Transform t, Transform parent)
         {
             bool wasInWorld = InWorld(t.go);
-            bool before = t.go.activeInHierarchy;
+            bool wasActive = t.go.activeInHierarchy;
             SceneData scene = SceneOf(t.go);
             if (t.parentT != null) t.parentT.children.Remove(t);
             else scene?.roots.Remove(t);
@@ -409,7 +409,7 @@ namespace UnityEngine
                 t.go.sceneData = scene;
                 scene.roots.Add(t);
             }
-            if (InWorld(t.go) && (!wasInWorld || before != t.go.activeInHierarchy)) OnActiveChanged(t.go, wasInWorld && before);
+            if (InWorld(t.go) && (!wasInWorld || wasActive != t.go.activeInHierarchy)) OnActiveChanged(t.go, wasInWorld && wasActive);
         }
 
         internal static void MoveRootToScene(GameObject root, SceneData scene)
@@ -598,7 +598,7 @@ namespace UnityEngine
                         value = ValueFor(c, f, ft);
                     }
                     if (value != null) f.SetValue(c, value);
-                    if (SceneComponents.TryGetValue(TableKey(f), out string onIt)) AddComponent(((Component)value).go, GameComponentType(onIt), true);
+                    if (SceneComponents.TryGetValue(TableKey(f), out string componentName)) AddComponent(((Component)value).go, GameComponentType(componentName), true);
                     // A scroll view's content holds its first entry, which the lists copy.
                     if (c is UI.ScrollRect && f.Name == "content") NewChild(((Transform)value).go, "0");
                 }
